@@ -1,0 +1,16 @@
+using Com.HP.App.HPToolkit;
+using Com.HP.App.HPTools.HPStrRes;
+
+namespace Com.HP.App.HPToolkit.HPStreams
+{
+	public class ConnectionException : DevKitBaseException
+	{
+		/// <summary>
+		/// Constructs a new ConnectionException object with a message string.
+		/// </summary>
+		/// <param name="msg">The message.</param>
+		public ConnectionException(string msg) : base(msg)
+		{
+		}
+	}
+}

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using Com.HP.App.HPToolkit.HPConst;
+using Com.HP.App.HPToolkit.HPProxy;
+using Com.HP.App.HPToolkit.HPStreams;
+using Com.HP.App.HPTools.HPDebug; 
+
+namespace Com.HP.App.HPToolkit
+{
+	public class PrintStream
+	{
+		private string m_fileName;
+		private string m_streamConnection;
+		private Stream m_bisIn;
+		private string m_connectionType;
+		private Dot4ConnectionStreams m_dot4;
+		private IPConnectionStreams m_eio;
+
+		public PrintStream(string devAddress, string fileName)
+		{
+			m_streamConnection = devAddress;
+			m_fileName = fileName;
+		}
+
+		public StreamReturnValue ProcessPrintStream(string connectionType)
+		{
+			bool success = true;
+			try
+			{
+				m_bisIn = new FileStream(m_fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+			}
+			catch (FileNotFoundException e)
+			{
+				string strError = "File Not Found: " + m_fileName + ", " + e.Message;
+				DebugOutput.WriteLine(strError, 5);
+				success = false;
+			}
+
+			if (success)
+			{
+				m_connectionType = connectionType;
+			}
+
+			if (success && m_connectionType.StartsWith("Network"))
+			{
+				m_eio = new IPConnectionStreams(m_streamConnection, 9100);
+				try
+				{
+					m_eio.OpenConnection(-1, false);
+				}
+				catch (System.IO.IOException e)
+				{
+					string strError = "No connection: " + e.Message;
+					success = false;
+				}
+			}
+			else if (success && m_connectionType.StartsWith("Direct"))
+			{
+				try
+				{
+					m_dot4 = new Dot4ConnectionStreams(m_streamConnection, -1, "PRINT");
+					m_dot4.OpenConnection(-1, false);
+				}
+				catch (System.IO.IOException e)
+				{
+					string strError = "Unable to connect to device on port: " + m_streamConnection + ", " + e.Message;
+					DebugOutput.WriteLine(strError, 5);
+					success = false;
+				}
+			}
+			if (success)
+			{
+				// start the printing thread
+				if (m_eio != null || m_dot4 != null)
+				{
+					Thread t1 = new Thread(new ThreadStart(this.StartThread));
+					t1.Start();
+				}
+			}
+			return null;
+		}
+
+		public void StartThread()
+		{
+		}
+	} // end of class PrintStream
+}//end of namespace Com.HP.App.HPToolkit
