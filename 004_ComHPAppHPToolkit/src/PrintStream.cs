@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
-using Com.HP.App.HPToolkit.HPConst;
 using Com.HP.App.HPToolkit.HPProxy;
 using Com.HP.App.HPToolkit.HPStreams;
 using Com.HP.App.HPTools.HPDebug; 

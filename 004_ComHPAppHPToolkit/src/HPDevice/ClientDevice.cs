@@ -4,15 +4,8 @@ using System.Text;
 using Com.HP.App.HPToolkit;
 using Com.HP.App.HPToolkit.HPProxy;
 using Com.HP.App.HPToolkit.HPDevice;
-using Com.HP.App.HPToolkit.HPEquipment;
-using Com.HP.App.HPToolkit.HPHealth;
-using Com.HP.App.HPToolkit.HPFile;
-using Com.HP.App.HPToolkit.HPConst;
-using Com.HP.App.HPToolkit.HPConnection;
 using Com.HP.App.HPToolkit.HPStreams;
 using Com.HP.App.HPTools.HPDebug;
-using Com.HP.App.HPToolkit.HPProxy.ProxyData;
-using Com.HP.App.HPToolkit.HPProxy.ResponseHandlers;
 namespace Com.HP.App.HPToolkit.HPDevice
 {
 	public class ClientDevice: Device

@@ -54,9 +54,9 @@ namespace Com.HP.App.HPToolkit.HPDevice {
             Hashtable additionalInfo) {
 
             m_devBasePath = devDocumentPath;
-            m_devDocumentPath = new StringBuilder(devDocumentPath).Append("\\").Append(devModel.name).Append(@"\").Append(devModel.name).Append(".xml").ToString();
+            m_devDocumentPath = new StringBuilder(devDocumentPath).Append(Path.DirectorySeparatorChar).Append(devModel.name).Append(Path.DirectorySeparatorChar).Append(devModel.name).Append(".xml").ToString();
 			  this.BaseSet(DeviceThis, this);
-            this.BaseSet(ProductPath, devDocumentPath +@"\"+ devModel.name);
+            this.BaseSet(ProductPath, devDocumentPath + Path.DirectorySeparatorChar + devModel.name);
             this.BaseSet(Drivers, devModel);
 
 			AddSubstitutions(devModel.name, portName, devAddress, devPort, additionalInfo);
@@ -123,7 +123,7 @@ namespace Com.HP.App.HPToolkit.HPDevice {
 		
 			for (int i=m_modelInheritance.Count; i>0; i--) {
 				string devModel = (string)m_modelInheritance[i-1];
-                m_devDocumentPath = new System.Text.StringBuilder(devDocumentPath).Append(@"\").Append(devModel).Append(@"\").Append(devModel).Append(".xml").ToString();
+                m_devDocumentPath = new System.Text.StringBuilder(devDocumentPath).Append(Path.DirectorySeparatorChar).Append(devModel).Append(Path.DirectorySeparatorChar).Append(devModel).Append(".xml").ToString();
 				if (File.Exists(m_devDocumentPath)) {
 					m_devDefinition = (DeviceDefinition)DynamicObj;
 					

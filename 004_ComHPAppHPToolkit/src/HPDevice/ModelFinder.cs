@@ -27,10 +27,10 @@ namespace Com.HP.App.HPToolkit.HPDevice
         protected NameValueCollection m_inheritedModels = null;
 		protected readonly string ProductDirectoryName = "\\products";
 		/// <summary>
-		/// Appended to each subdirectory path with a backslash. For example, the folder
-		/// basePath\Laser is checked for basePath\Laser\DriverList.xml.
+		/// Appended to each subdirectory path with a directory separator. For example, the folder
+		/// basePath/Laser is checked for basePath/Laser/DriverList.xml.
 		/// </summary>
-		protected readonly string DriverListFile = "\\DriverList.xml";
+		protected readonly string DriverListFile = Path.DirectorySeparatorChar + "DriverList.xml";
 
         public ModelFinder(string basePath)
         {

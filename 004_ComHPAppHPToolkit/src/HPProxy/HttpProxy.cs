@@ -194,7 +194,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
             SetRequestMethod(requestParts[0]);
             SetRequestURL(requestParts[1]);
             String responseVersion = requestParts[2];
-            SetHttp1_0(responseVersion.Equals("Http/1.0"));
+            SetHttp1_0(responseVersion.Equals("HTTP/1.0"));
             SetRequest(request);
         }
 
@@ -491,7 +491,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
 				.Append(" ")
 				.Append(requestURI)
 				.Append(" ")
-				.Append(IsHttp1_0() ? "Http/1.0" : "Http/1.1")
+				.Append(IsHttp1_0() ? "HTTP/1.0" : "HTTP/1.1")
 				.Append(tail).ToString();
 
 			
@@ -597,7 +597,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
 					StringBuilder contentStr = new StringBuilder();
 					numBytes = 0;
 
-                    while (numBytes != -1)
+                    do
                     {
                         try
                         {
@@ -614,7 +614,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
                             DebugOutput.WriteLine("-----> HttpProxy.ReadHttpResponseBody(): " + _address + ", error reading non-chunked and non-content-length data: " + ce.Message, DebugOutput.VMIN);
                             throw new ProxyException(ErrorCodesFromProxy.errReading);
                         }
-                    }
+                    } while (numBytes > 0);
 
 					content = _charEncoding.GetBytes(contentStr.ToString());
 				}

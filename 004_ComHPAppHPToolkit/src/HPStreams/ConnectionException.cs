@@ -1,5 +1,4 @@
 using Com.HP.App.HPToolkit;
-using Com.HP.App.HPTools.HPStrRes;
 
 namespace Com.HP.App.HPToolkit.HPStreams
 {

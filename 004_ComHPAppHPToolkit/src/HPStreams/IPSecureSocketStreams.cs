@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.IO;
 
 using Com.HP.App.HPTools.HPDebug;
-using Com.HP.App.HPTools.HMPResBundleRetriever;
 using Com.HP.App.HPToolkit;
 using Com.HP.App.HPToolkit.HPProxy;
 

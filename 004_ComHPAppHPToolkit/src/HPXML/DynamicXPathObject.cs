@@ -5,7 +5,6 @@ using System.Xml;
 using System.Xml.Xsl;
 using System.Xml.XPath;
 using Com.HP.App.HPTools.HPDebug;
-using Com.HP.App.HPTools.HPTargetItem;
 using Com.HP.App.HPToolkit.HPStreams;
 
 namespace Com.HP.App.HPToolkit.HPXML

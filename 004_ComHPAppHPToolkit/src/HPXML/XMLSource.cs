@@ -110,14 +110,14 @@ namespace Com.HP.App.HPToolkit.HPXML
             path = new StringBuilder(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
 
             // Create the company directory if it does not exist
-            path.Append("\\MellaDor");
+            path.Append(Path.DirectorySeparatorChar).Append("MellaDor");
             if (!Directory.Exists(path.ToString()))
             {
                 Directory.CreateDirectory(path.ToString());
             }
 
             // Create the product directory if it does not exist
-            path.Append("\\ToolboxFX\\SetXML\\");
+            path.Append(Path.DirectorySeparatorChar).Append("ToolboxFX").Append(Path.DirectorySeparatorChar).Append("SetXML").Append(Path.DirectorySeparatorChar);
             if (!Directory.Exists(path.ToString()))
             {
                 Directory.CreateDirectory(path.ToString());
