@@ -16,10 +16,10 @@ public class DebugLog
     private DebugLog()
     {
         StringBuilder path = new StringBuilder(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
-        path.Append("\\ExampleVendor\\EnterpriseInstall");
+        path.Append(Path.DirectorySeparatorChar).Append("ExampleVendor").Append(Path.DirectorySeparatorChar).Append("EnterpriseInstall");
         _logPath = path.ToString();
 
-        path.Append("\\installLog.txt");
+        path.Append(Path.DirectorySeparatorChar).Append("installLog.txt");
         _logFile = path.ToString();
 
         if (File.Exists(_logFile))
@@ -27,12 +27,12 @@ public class DebugLog
     }
 
     /// <summary>
-    /// Log folder is everything up to and including the last backslash, or the current directory
+    /// Log folder is everything up to and including the last directory separator, or the current directory
     /// when the name has none.
     /// </summary>
     private DebugLog(string logPathName)
     {
-        int idx = logPathName.LastIndexOf('\\');
+        int idx = logPathName.LastIndexOf(Path.DirectorySeparatorChar);
 
         if (idx == -1)
             _logPath = ".";

@@ -100,12 +100,12 @@ namespace Com.HP.App.Preload
                 _packageInstallPath = System.IO.Path.GetTempPath();
 
                 // See if we need to do any manipulation of the path
-                if (!_packageInstallPath.EndsWith("\\"))
+                if (!_packageInstallPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 {
-                    _packageInstallPath += "\\";                
+                    _packageInstallPath += System.IO.Path.DirectorySeparatorChar;                
                 }
 
-                _packageInstallPath += "HPPreload\\";
+                _packageInstallPath += "HPPreload" + System.IO.Path.DirectorySeparatorChar;
 
                 // Create Directory
                 if (!System.IO.Directory.Exists(_packageInstallPath))
@@ -154,7 +154,7 @@ namespace Com.HP.App.Preload
                 // and driver each match or are unset or "all".
                 if (InstallFile(file, true, true, true))  // Check lang, os, driver
                 {
-                    if (file.CDPath.EndsWith("\\"))
+                    if (file.CDPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                     {
                         sourceName.Append(file.CDPath).Append(file.Name);
                     }
@@ -173,7 +173,7 @@ namespace Com.HP.App.Preload
                         destName.Append(_packageInstallPath);
                         
                         // does the installpath need a "\", 1.  install inside a folder 2. install at root.
-                        if (!file.InstallPath.StartsWith(@"\")) 
+                        if (!file.InstallPath.StartsWith(System.IO.Path.DirectorySeparatorChar.ToString())) 
                         {
                             destName.Append(System.IO.Path.DirectorySeparatorChar);
                         }
@@ -187,9 +187,9 @@ namespace Com.HP.App.Preload
                         }
 
                         // Does installpath end with "\" like so: c:\temp\  (do not want to see     c:\temp\\fileName.xml) 
-                        if (!destName.ToString().EndsWith(@"\"))
+                        if (!destName.ToString().EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                         {
-                            destName.Append(@"\");
+                            destName.Append(System.IO.Path.DirectorySeparatorChar);
                         }
 
                         // If we need to rename the file to an alternate installed name

@@ -113,9 +113,9 @@ namespace Com.HP.App.Preload
             if (index != -1)
             {
                 _baseCopyFilePath = fileName.Substring(0, index);
-                // The trailing backslash is removed because CopyFiles adds its own separator
+                // The trailing separator is removed because CopyFiles adds its own separator
                 // before CDPath.
-                if (_baseCopyFilePath.EndsWith("\\"))
+                if (_baseCopyFilePath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                     _baseCopyFilePath = _baseCopyFilePath.Remove(_baseCopyFilePath.Length - 1, 1);
             }
             else
@@ -132,8 +132,8 @@ namespace Com.HP.App.Preload
         private String GetPreloadXmlFileName()
         {
             String myDir = Directory.GetCurrentDirectory();
-            if (!myDir.EndsWith("\\"))
-                myDir += @"\";
+            if (!myDir.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+                myDir += System.IO.Path.DirectorySeparatorChar;
             String fileN = myDir + "Preload.xml";
             if (System.IO.File.Exists(fileN))
                 return fileN;
@@ -141,10 +141,10 @@ namespace Com.HP.App.Preload
             {
                 ProcessModule pModule = Process.GetCurrentProcess().MainModule;
                 String fileName = pModule.FileName;
-                int index = fileName.LastIndexOf("\\");
+                int index = fileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 fileN = fileName.Substring(0, index);
-                if (!fileN.EndsWith("\\"))
-                    fileN += @"\";
+                if (!fileN.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+                    fileN += System.IO.Path.DirectorySeparatorChar;
                 fileN = fileN + "Preload.xml";
                 if (System.IO.File.Exists(fileN))
                     return fileN;
@@ -199,6 +199,11 @@ namespace Com.HP.App.Preload
                 System.IO.FileStream fs = new System.IO.FileStream(this._preloadFileName, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read);
                 return fs;
             }
+        }
+
+        public PreloadConfig PreloadData
+        {
+            get { return this._preloadConfig; }
         }
 
         public Language[] LanguageList
@@ -289,7 +294,7 @@ namespace Com.HP.App.Preload
 
         /// <summary>
         /// For an EXE build, only the output file's parent folder is created here. A name without a
-        /// backslash resolves to the current directory.
+        /// separator resolves to the current directory.
         /// </summary>
         private void SetupInstallDirectory()
         {
@@ -297,7 +302,7 @@ namespace Com.HP.App.Preload
             {
                 // Make sure all directories already exist that we need to create
                 // the output .EXE.
-                int lastIndexOfBackslash = _packageInstallPathName.LastIndexOf('\\');
+                int lastIndexOfBackslash = _packageInstallPathName.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 string path;
                 if (lastIndexOfBackslash != -1)
                     path = _packageInstallPathName.Substring(0, lastIndexOfBackslash);
@@ -314,9 +319,9 @@ namespace Com.HP.App.Preload
                 // application and have the contents of the .EXE in their 
                 // selected directory.
                 _packageInstallPath = System.IO.Path.GetTempPath();
-                if (!_packageInstallPath.EndsWith("\\"))
-                    _packageInstallPath += @"\";
-                _packageInstallPath += @"HPPreload\";
+                if (!_packageInstallPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+                    _packageInstallPath += System.IO.Path.DirectorySeparatorChar;
+                _packageInstallPath += "HPPreload" + System.IO.Path.DirectorySeparatorChar;
 
                 // The temp folder is cleared recursively each run, so leftovers from an earlier
                 // run never end up in the package.
@@ -390,9 +395,9 @@ namespace Com.HP.App.Preload
                 // Copy the files to the user selected path.
                 StringBuilder fileNameBuilder = new StringBuilder().Append(_baseCopyFilePath);
                 string dirName = string.Empty;
-                if (!file.CDPath.StartsWith(@"\"))
-                    fileNameBuilder.Append(@"\");
-                if (file.CDPath.EndsWith("\\"))
+                if (!file.CDPath.StartsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+                    fileNameBuilder.Append(System.IO.Path.DirectorySeparatorChar);
+                if (file.CDPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 {
                     fileNameBuilder.Append(file.CDPath);
 
@@ -473,17 +478,17 @@ namespace Com.HP.App.Preload
             StringBuilder installedName = new StringBuilder();
             installedName.Append(_packageInstallPath);
 
-            if (!file.InstallPath.StartsWith(@"\"))
+            if (!file.InstallPath.StartsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 installedName.Append(System.IO.Path.DirectorySeparatorChar);
             installedName.Append(file.InstallPath);
 
             if (!Directory.Exists(installedName.ToString()))
                 Directory.CreateDirectory(installedName.ToString());
 
-            // A separator is added only if it is missing, so an InstallPath ending in a backslash
+            // A separator is added only if it is missing, so an InstallPath ending in a separator
             // does not produce a doubled one.
-            if (!installedName.ToString().EndsWith("\\"))
-                installedName.Append(@"\");
+            if (!installedName.ToString().EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+                installedName.Append(System.IO.Path.DirectorySeparatorChar);
 
             if ((file.InstalledName != null) && (!file.InstalledName.Equals(string.Empty)))
                 installedName.Append(file.InstalledName);
@@ -679,7 +684,7 @@ namespace Com.HP.App.Preload
                 if (FileCopiedHandlers != null)
                 {
                     HPAppTools.OOVMessageBox.Show("Enterprise Install", "Could not copy one or more files.  See log for details: " + DebugLog.LogFile,
-                                                    HPAppTools.OOVMessageBoxButtons.OK, HPAppTools.OOVMessageBoxImageType.Critical);
+                                                    HPAppTools.OOVMessageBoxButtons.Ok, HPAppTools.OOVMessageBoxImageType.Error);
                 }
             }
             else
