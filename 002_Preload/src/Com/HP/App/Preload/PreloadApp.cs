@@ -319,8 +319,12 @@ namespace Com.HP.App.Preload
             finishPreload.PreloadProgress = pbCopyingFiles;
 
             // Finish closes the last step with OK and ends the program; Back hides it and the
-            // options stay open for another choice.
-            if (finishPreload.ShowDialog(this) == DialogResult.OK)
+            // options stay open for another choice. Mono leaves the owner of a modal form that
+            // was only hidden disabled, so it is enabled again here.
+            DialogResult result = finishPreload.ShowDialog(this);
+            finishPreload.Dispose();
+            this.Enabled = true;
+            if (result == DialogResult.OK)
             {
                 this.Close();
             }
