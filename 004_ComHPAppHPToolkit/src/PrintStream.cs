@@ -49,7 +49,7 @@ namespace Com.HP.App.HPToolkit
 				{
 					m_eio.OpenConnection(-1, false);
 				}
-				catch (System.IO.IOException e)
+				catch (ConnectionException e)
 				{
 					string strError = "No connection: " + e.Message;
 					success = false;
@@ -62,7 +62,7 @@ namespace Com.HP.App.HPToolkit
 					m_dot4 = new Dot4ConnectionStreams(m_streamConnection, -1, "PRINT");
 					m_dot4.OpenConnection(-1, false);
 				}
-				catch (System.IO.IOException e)
+				catch (ConnectionException e)
 				{
 					string strError = "Unable to connect to device on port: " + m_streamConnection + ", " + e.Message;
 					DebugOutput.WriteLine(strError, 5);
@@ -81,8 +81,30 @@ namespace Com.HP.App.HPToolkit
 			return null;
 		}
 
+		/// <summary>
+		/// Sends the opened file over the opened connection, then closes both.
+		/// </summary>
 		public void StartThread()
 		{
+			ConnectionStreams connection = (m_eio != null) ? (ConnectionStreams)m_eio : m_dot4;
+			try
+			{
+				byte[] buffer = new byte[connection.BufferSize];
+				int count;
+				while ((count = m_bisIn.Read(buffer, 0, buffer.Length)) > 0)
+				{
+					connection.Streams.Write(buffer, 0, count);
+				}
+			}
+			catch (ConnectionException e)
+			{
+				DebugOutput.WriteLine("Could not print " + m_fileName + ": " + e.Message, 5);
+			}
+			finally
+			{
+				connection.CloseConnection();
+				m_bisIn.Close();
+			}
 		}
 	} // end of class PrintStream
 }//end of namespace Com.HP.App.HPToolkit
