@@ -461,9 +461,10 @@ namespace Com.HP.App.HPToolkit
 			if (_devicePollingTimer != null)
 			{
 				DebugOutput.WriteLine("DynamicData.ActivatePolling: re-enabling polling for device: {0}", 3, new object[]{_theDevice.PortName});
-				// Reset the timer to the polling interval
+				// Reset the timer to the polling interval and start it again
 				int interval = (int)Preferences.GetValue("ConnectionPollRate");
 				_devicePollingTimer.Interval = interval;
+				_devicePollingTimer.Enabled = true;
 			}
 		}// EnablePolling
 
