@@ -240,6 +240,7 @@ namespace Tests
 
             Assert.Equal("Prêt", new StringFactory("GlobalStrings", "fr-FR").GetString("status.ready"));
             Assert.Equal("rtl", new StringFactory("GlobalStrings", "ar-SA").TextDirection);
+            Assert.Equal("Device Toolkit", new StringFactory(null, "en-US").GetString("app.name"));
         }
 
         [Fact]
@@ -247,6 +248,7 @@ namespace Tests
         {
             ClientStringFactory strings = new ClientStringFactory("GlobalStrings", "en-US");
             Assert.Equal("Device Toolkit", strings.GetString("app.name"));
+            Assert.Equal("Device Toolkit", new ClientStringFactory(null, "en-US").GetString("app.name"));
             strings.StringFactoryDevice = _device.Device();
             Assert.Equal("Quill 200 series", strings.GetString("model.family"));
             Assert.Equal("Found 2 pages", strings.GetString("pages.found", "2"));

@@ -109,10 +109,21 @@ namespace Tests
             File.WriteAllText(table, "00-11-22-33-44-66 127.0.0.3\n00:11:22:33:44:55 127.0.0.1\n");
             Environment.SetEnvironmentVariable("HPZJCD01_TABLE", table);
 
-            ClientDevice device = DeviceStandIn.Device("QUILL_200", "NETWORK", "127.0.0.2", _device.Port, mac: "00:11:22:33:44:55");
+            ClientDevice device = DeviceStandIn.Device("QUILL_200", "NETWORK", "127.0.0.1", _device.Port, mac: "00:11:22:33:44:55");
+            Assert.Equal("00:11:22:33:44:55", device.MacAddress);
+
+            // The device moves: its address stops answering, and polling finds it again by its MAC.
+            DynamicData data = (DynamicData)device["DynamicDeviceXML"];
+            ManualResetEvent connected = new ManualResetEvent(false);
+            data.DeviceConnected += delegate { connected.Set(); };
+            device.SetAddress = "127.0.0.2";
+            string error;
+            Assert.Null(data.GetDynamicObject("ProductInformation", -1, out error));
+            Assert.True(connected.WaitOne(10000));
             Assert.Equal("127.0.0.1", device.Address);
             Assert.Equal("127.0.0.1", ((ConnectionStreams)device["HTTPStreams"]).Address);
-            Assert.Equal("00:11:22:33:44:55", device.MacAddress);
+            Assert.Equal("QS1234567", SerialNumber(device));
+            data.CleanUp();
 
             ClientDevice unknown = DeviceStandIn.Device("QUILL_200", "NETWORK", "127.0.0.2", _device.Port, mac: "00:11:22:33:44:77");
             Assert.Equal("127.0.0.2", unknown.Address);

@@ -41,7 +41,7 @@ namespace Com.HP.App.HPToolkit
 		public ClientStringFactory(string propertiesFilename, string locales) {
 			CultureInfo prefLocale = RetrievePreferredCulture(locales);
 			if(propertiesFilename == null) {
-				propertiesFilename = new StringBuilder("GlobalStrings.resources").ToString();
+				propertiesFilename = new StringBuilder("GlobalStrings").ToString();
 			}
 			if (prefLocale == null) {
 				prefLocale = new CultureInfo("en-US");

@@ -201,6 +201,10 @@ namespace Com.HP.App.HPToolkit
                         }
                     }
                 }
+                else
+                {
+                    return true;
+                }
                 // reset the device, completely FAILED to connect
                 _theDevice.SetAddress = orgAddress;
             }

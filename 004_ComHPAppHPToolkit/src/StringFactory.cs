@@ -35,7 +35,7 @@ namespace Com.HP.App.HPToolkit
         public StringFactory(string propertiesFilename, string locales) {
             CultureInfo preferred = RetrievePreferredCulture(locales);
             if (propertiesFilename == null) {
-                propertiesFilename = new System.Text.StringBuilder("GlobalStrings.properties").ToString();
+                propertiesFilename = new System.Text.StringBuilder("GlobalStrings").ToString();
             }
             if (preferred == null) {
                 preferred = new CultureInfo("en-US");
