@@ -67,6 +67,7 @@ namespace Tests
     {
         private Process _process;
         private readonly string _options;
+        private string _trusted;
 
         public DeviceStandIn(string options)
         {
@@ -110,6 +111,25 @@ namespace Tests
         {
             if (!_process.HasExited)
                 Stop();
+            if (_trusted != null)
+                File.Delete(_trusted);
+        }
+
+        /// <summary>
+        /// Adds the TLS certificate of an --https stand-in to the user's trusted roots until Dispose:
+        /// Mono's TLS reads them from this folder, each named by its OpenSSL subject hash.
+        /// </summary>
+        public void TrustCertificate()
+        {
+            string cert = Path.Combine(Spool, "cert.pem");
+            ProcessStartInfo info = new ProcessStartInfo("openssl", "x509 -hash -noout -in \"" + cert + "\"");
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            string hash = Process.Start(info).StandardOutput.ReadLine();
+            string trust = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono/new-certs/Trust");
+            Directory.CreateDirectory(trust);
+            _trusted = Path.Combine(trust, hash + ".0");
+            File.Copy(cert, _trusted, true);
         }
 
         public string Posted(string name)

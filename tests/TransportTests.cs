@@ -50,6 +50,9 @@ namespace Tests
         {
             using (DeviceStandIn secure = new DeviceStandIn("--https --print-port 0"))
             {
+                // A certificate that the user does not trust is refused.
+                Assert.Throws<ConnectionException>(() => new IPSecureSocketStreams("127.0.0.1", 3000));
+                secure.TrustCertificate();
                 IPSecureSocketStreams stream = new IPSecureSocketStreams("127.0.0.1", 3000);
                 byte[] request = Encoding.ASCII.GetBytes("GET /hp/device/alerts.xml HTTP/1.0\r\n\r\n");
                 stream.Write(request, 0, request.Length);
@@ -58,6 +61,7 @@ namespace Tests
                 int count;
                 while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
                     reply.Append(Encoding.ASCII.GetString(buffer, 0, count));
+                Assert.Equal(-1, stream.Read());
                 stream.Close();
                 Assert.StartsWith("HTTP/1.1 200", reply.ToString());
                 Assert.Contains("<Alerts", reply.ToString());
@@ -69,6 +73,7 @@ namespace Tests
         {
             using (DeviceStandIn secure = new DeviceStandIn("--https --print-port 0"))
             {
+                secure.TrustCertificate();
                 Assert.Equal("QS1234567", SerialNumber(secure.Device()));
             }
         }

@@ -22,7 +22,8 @@ namespace Com.HP.App.HPAppTools
 
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {            
-            Image _img = imageList.Images[0];
+            // Each read of the image list gives a new copy, so only the one painted is taken.
+            Image _img;
             //if disabled
             if (!this.Enabled)
             {
@@ -36,11 +37,16 @@ namespace Com.HP.App.HPAppTools
             {
                 _img = imageList.Images[3];
             }
+            else
+            {
+                _img = imageList.Images[0];
+            }
 
             int Width = this.ClientRectangle.Width;
             int Height = this.ClientRectangle.Height;
 
             e.Graphics.DrawImage(_img,0,0,Width,Height);
+            _img.Dispose();
             StringFormat stringformat=new StringFormat();
             stringformat.Trimming=StringTrimming.EllipsisCharacter;
             stringformat.FormatFlags =StringFormatFlags.NoWrap | StringFormatFlags.LineLimit;
@@ -74,6 +80,8 @@ namespace Com.HP.App.HPAppTools
             float textYCoord = buttonYCenter - textYCenter;
 
             e.Graphics.DrawString(strText, objFont, Brush, textXCoord, textYCoord, stringformat);
+            Brush.Dispose();
+            stringformat.Dispose();
         }
         
         protected override void OnMouseEnter(EventArgs e)

@@ -163,6 +163,7 @@ namespace Com.HP.App.HPAppTools
             Stream myStream = base.GetType().Assembly.GetManifestResourceStream(ImageName);
             byte[] imageBytes = new byte[myStream.Length];
             myStream.Read(imageBytes, 0, Convert.ToInt32(myStream.Length));
+            myStream.Close();
             ImageConverter imgConvert = new ImageConverter();
             imgConvert.CanConvertFrom(imageBytes.GetType());
             m_image = (Image)imgConvert.ConvertFrom(imageBytes);
@@ -181,7 +182,10 @@ namespace Com.HP.App.HPAppTools
 			msgDialog.AccessibleName=title;
 			msgDialog.lblMessage.AccessibleName=msg;
 
-			return msgDialog.ShowDialog();
+			using (msgDialog)
+			{
+				return msgDialog.ShowDialog();
+			}
 		}
 
 		public static System.Windows.Forms.DialogResult Show(string title,string msg, OOVMessageBoxButtons msgButtons)
@@ -193,7 +197,10 @@ namespace Com.HP.App.HPAppTools
 			msgDialog.AccessibleName=title;
 			msgDialog.lblMessage.AccessibleName=msg;
 
-			return msgDialog.ShowDialog();
+			using (msgDialog)
+			{
+				return msgDialog.ShowDialog();
+			}
 		}
 
 		/// <summary>

@@ -80,20 +80,25 @@ public class DebugLog
 
             StreamWriter sw = File.AppendText(_logFile);
 
-            // An empty message writes a blank line; a null message writes nothing.
-            if (sw != null && msg != null && msg.Equals(String.Empty))
+            try
             {
-                sw.WriteLine();
-                sw.Flush();
+                // An empty message writes a blank line; a null message writes nothing.
+                if (sw != null && msg != null && msg.Equals(String.Empty))
+                {
+                    sw.WriteLine();
+                    sw.Flush();
+                }
+                else if (sw != null && msg != null)
+                {
+                    sw.WriteLine(msg, args);
+                    sw.Flush();
+                }
             }
-            else if (sw != null && msg != null)
+            finally
             {
-                sw.WriteLine(msg, args);
-                sw.Flush();
+                if (sw != null)
+                    sw.Close();
             }
-
-            if (sw != null)
-                sw.Close();
         }
     }
 }

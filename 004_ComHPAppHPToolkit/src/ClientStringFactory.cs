@@ -51,13 +51,14 @@ namespace Com.HP.App.HPToolkit
 
 			try {
 				// Rebuilds the culture from its two-letter language and region, e.g. en-US gives
-				// "en" + "-" + "US"; a failure here is only logged.
+				// "en" + "-" + "US"; a culture without a region is logged and en-US is used.
 				m_browserLocale = new CultureInfo(
 					prefLocale.TwoLetterISOLanguageName + "-" + 
 					new RegionInfo(prefLocale.LCID).TwoLetterISORegionName
 					);
 			}
 			catch(Exception efk) {
+				m_browserLocale = new CultureInfo("en-US");
 				DebugOutput.WriteLine("Error: " + efk.Message, 1);
 			}
 
@@ -134,14 +135,18 @@ namespace Com.HP.App.HPToolkit
 		/// <param name="locales">Comma seperated list of locale codes in priority order.</param>
 		/// <returns>Preferred CultureInfo object.</returns>
 		protected CultureInfo RetrievePreferredCulture(string locales) {
-			// The loop stops at the first non-null culture; CultureInfo.CreateSpecificCulture
-			// either returns a culture or throws, so the first entry decides the result and an
-			// unknown tag propagates out of the constructor.
+			// The loop stops at the first entry that gives a culture; an entry that
+			// CultureInfo.CreateSpecificCulture rejects, such as "*", is skipped, and when none is
+			// left the result is null.
 			string[] ret = locales.Split(','); 
 			CultureInfo pref = null;
 			int l = 0;
-			while(pref == null) {
-				pref = RetrieveCulture(ret[l]);
+			while(pref == null && l < ret.Length) {
+				try {
+					pref = RetrieveCulture(ret[l]);
+				}
+				catch(CultureNotFoundException) {
+				}
 				l++;
 			}
 			return pref;
@@ -227,6 +232,7 @@ namespace Com.HP.App.HPToolkit
 				// lookups.
 				ret = ResourceManager.CreateFileBasedResourceManager(m_DeviceResName, m_DeviceLocation, null);
 				stringElem = ret.GetString(element, m_browserLocale);
+				ret.ReleaseAllResources();
 				if (stringElem == null)
 					return new StringBuilder("").ToString();
 				else

@@ -99,7 +99,7 @@ namespace Com.HP.App.HPToolkit
 
         public DiscoverDevice(ClientDevice device)
         {
-            InitializeVars(device, null, null, null, null);
+            InitializeVars(device, device.ConnectionType, device.Address, device.IPv6Addresses, device.MacAddress);
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace Com.HP.App.HPToolkit
                 return false;
             }
             // if the XML port replies to network requests, then it is good enough for HPLIP
-            else if (_macAddress != null && _macAddress.Equals(String.Empty))
+            else if (String.IsNullOrEmpty(_macAddress))
             {
                 return true;
             }

@@ -489,23 +489,27 @@ namespace Com.HP.App.HPToolkit
 		/// </summary>
 		private void SetDeviceDisconnected()
 		{
-			_failed = true;
-			_firedDeviceConnected = false;
-			
-			//Only create a new devicePollingTimerThread if one does not exist
-			if(_devicePollingTimer == null)
+			//lock section since several tracker threads can run at once
+			lock(this)
 			{
-				int interval = (int)Preferences.GetValue("ConnectionPollRate");
-				_devicePollingTimer = new System.Timers.Timer();
-				_devicePollingTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
-				_devicePollingTimer.Interval = interval;
-				_devicePollingTimer.Enabled = true;
-
-				if (DeviceDisconnected != null)
+				_failed = true;
+				_firedDeviceConnected = false;
+			
+				//Only create a new devicePollingTimerThread if one does not exist
+				if(_devicePollingTimer == null)
 				{
-					DeviceDisconnected(this, new EventArgs());
-				}
-			}//End if
+					int interval = (int)Preferences.GetValue("ConnectionPollRate");
+					_devicePollingTimer = new System.Timers.Timer();
+					_devicePollingTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
+					_devicePollingTimer.Interval = interval;
+					_devicePollingTimer.Enabled = true;
+
+					if (DeviceDisconnected != null)
+					{
+						DeviceDisconnected(this, new EventArgs());
+					}
+				}//End if
+			}
 		}//End SetDeviceDisconnected
 
 		/// <summary>

@@ -64,10 +64,10 @@ namespace Com.HP.App.HPToolkit
 					_productInformation = (ProductInformation)infoXML.GetDynamicObject("ProductInformation", -1, out error);
 
 					// A non-null error or a null object counts as failure, and the method then
-					// returns null.
-					if (error == null && _productInformation != null) 
+					// returns null; the other Retrieve methods then query the device again.
+					_infoRetrieved = (error == null && _productInformation != null);
+					if (_infoRetrieved) 
 					{
-						_infoRetrieved = true;
 						return _productInformation.ProductName;
 					}
 					else

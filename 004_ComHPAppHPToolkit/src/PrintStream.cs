@@ -52,6 +52,7 @@ namespace Com.HP.App.HPToolkit
 				catch (ConnectionException e)
 				{
 					string strError = "No connection: " + e.Message;
+					DebugOutput.WriteLine(strError, 5);
 					success = false;
 				}
 			}
@@ -77,6 +78,10 @@ namespace Com.HP.App.HPToolkit
 					Thread t1 = new Thread(new ThreadStart(this.StartThread));
 					t1.Start();
 				}
+			}
+			else if (m_bisIn != null)
+			{
+				m_bisIn.Close();
 			}
 			return null;
 		}

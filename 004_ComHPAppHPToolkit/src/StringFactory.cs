@@ -137,8 +137,11 @@ namespace Com.HP.App.HPToolkit
             string[] strLoc = locales.Split(',');
             CultureInfo cultureInfo = null;
             int i = 0;
-            while (cultureInfo == null) {
-                cultureInfo = RetrieveCulture(strLoc[i]);
+            while (cultureInfo == null && i < strLoc.Length) {
+                try {
+                    cultureInfo = RetrieveCulture(strLoc[i]);
+                } catch (CultureNotFoundException) {
+                }
                 i++;
             }
 
@@ -154,7 +157,7 @@ namespace Com.HP.App.HPToolkit
 
             CultureInfo cInfo;
             if ((strLocale.Equals("zh-CHT") || (strLocale.Equals("zh-CHS")))) {
-                cInfo = CultureInfo.CurrentUICulture;
+                cInfo = new CultureInfo(strLocale);
             } else {
                 cInfo = CultureInfo.CreateSpecificCulture(strLocale);
             }
@@ -244,7 +247,7 @@ namespace Com.HP.App.HPToolkit
                 resourceLoc = null;
                 resourceLocation = null;
 
-                for (int i = 1; i <= m_DeviceInheritanceList.Count; i++) {
+                for (int i = 1; i < m_DeviceInheritanceList.Count; i++) {
                     strModel = (String)(m_DeviceInheritanceList[i]);
                     resourceLoc = strModel.Replace(' ', '_');
                     refModel = resourceLoc;
@@ -265,7 +268,7 @@ namespace Com.HP.App.HPToolkit
                     }
                 }
 
-                return String.Empty;
+                return null;
             } catch (Exception e) {
                 DebugOutput.WriteLine(e.Message, 3);
                 return null;

@@ -70,7 +70,7 @@ namespace Com.HP.App.HPToolkit
 				{
 					Console.WriteLine("Bad hex: " + format.Message);
 				}
-                retVal.Append(System.Text.Encoding.UTF8.GetChars(bytesArray, 0, bytes));
+                retVal.Append(System.Text.Encoding.GetEncoding(encoding).GetChars(bytesArray, 0, bytes));
 
 				if (start < str.Length && str[start] == '%')
 				{

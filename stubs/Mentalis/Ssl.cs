@@ -38,7 +38,7 @@ namespace Org.Mentalis.Security.Ssl
 	public enum SslAlgorithms
 	{
 		ALL,
-		SSL3_RC4_128_WITH_MD5
+		SECURE_CIPHERS
 	}
 
 	public class VerifyEventArgs

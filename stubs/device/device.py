@@ -5,7 +5,8 @@ HTTP/1.1 on 127.0.0.1:PORT serves the files under --pages by URL path (GET and H
 Content-Length), saves each POST body under --spool/post and answers 200, and answers 404 for
 unknown pages. A raw print sink on 127.0.0.1:9100 saves each job as --spool/job-N.prn.
 --https makes plain HTTP answer 301 to https://127.0.0.1/<same path> and serves the same pages
-with TLS on 127.0.0.1:443 (a self-signed certificate made with openssl at start). --chunked PATH
+with TLS on 127.0.0.1:443 (a self-signed certificate made with openssl at start, written to
+--spool/cert.pem so that a client can trust it). --chunked PATH
 sends that page with a chunked body. --ipv6 also listens on [::1]:PORT.
 """
 import argparse
@@ -16,7 +17,6 @@ import socketserver
 import ssl
 import subprocess
 import sys
-import tempfile
 import threading
 
 
@@ -133,15 +133,16 @@ def main():
         sink.spool = args.spool
         serve(sink)
     if args.https:
-        folder = tempfile.mkdtemp()
-        key, cert = os.path.join(folder, "key.pem"), os.path.join(folder, "cert.pem")
+        key, cert = os.path.join(args.spool, "key.pem"), os.path.join(args.spool, "cert.pem")
         subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-keyout", key,
                         "-out", cert, "-days", "2", "-subj", "/CN=127.0.0.1"],
                        check=True, capture_output=True)
         context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
         context.load_cert_chain(cert, key)
         secure = Server(("127.0.0.1", 443), make_handler(args, True))
-        secure.socket = context.wrap_socket(secure.socket, server_side=True)
+        # The handshake runs in each connection's thread, so one client that stops halfway does
+        # not hold up the others.
+        secure.socket = context.wrap_socket(secure.socket, server_side=True, do_handshake_on_connect=False)
         serve(secure)
     print("device ready on port %d" % args.port, flush=True)
     threading.Event().wait()

@@ -64,7 +64,7 @@ namespace Com.HP.App.HPToolkit.HPDevice
 				if (_modelRetriever != null)
 				{
 					DynamicData dyndata = (DynamicData)this["DynamicDeviceXML"];
-					return dyndata.DidDeviceConnect;
+					return dyndata != null && dyndata.DidDeviceConnect;
 				}
 				else
 					return false;
@@ -105,7 +105,7 @@ namespace Com.HP.App.HPToolkit.HPDevice
 		public bool IsNetworkConnected()
 		{
 			string connection = (string)this["Connection"];
-			if (connection.Equals("Network"))
+			if ("Network".Equals(connection))
 				return true;
 			else
 				return false;

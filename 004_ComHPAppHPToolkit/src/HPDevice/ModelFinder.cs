@@ -80,7 +80,8 @@ namespace Com.HP.App.HPToolkit.HPDevice
 
         protected void AddDriverListToMasterList(DriverList driverList)
         {
-            DriverListModel[] models = driverList.Model;
+            // The serializer leaves a list without Model or Driver elements null.
+            DriverListModel[] models = driverList.Model ?? new DriverListModel[0];
             foreach (DriverListModel model in models)
             {
                 string modelInheritsName = model.inherits;
@@ -90,7 +91,7 @@ namespace Com.HP.App.HPToolkit.HPDevice
                     this.m_inheritedModels[model.name] = modelInheritsName;
                 }
 
-                string[] product_ids = model.Driver;
+                string[] product_ids = model.Driver ?? new string[0];
                 foreach (string product_id in product_ids)
                 {
                     // BaseSet replaces any existing entry. If two models list the same product id,

@@ -70,6 +70,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
                 {
                     DebugOutput.WriteLine("-----> HttpProxy.ProcessRequest(): (" + _address + ") ProxyException caught, re-trying: " + pe.GetProxyErrorCode(), DebugOutput.VMIN);
                     thrownAwayContent = HandleHttpRequest(connection, theRequest);
+                    SetReturnValue(thrownAwayContent, ErrorCodesFromProxy.errOK);
                 }
                 catch (ProxyException pExc)
                 {
@@ -594,7 +595,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
 				}
 				else
 				{
-					StringBuilder contentStr = new StringBuilder();
+					MemoryStream contentStr = new MemoryStream();
 					numBytes = 0;
 
                     do
@@ -605,8 +606,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
                             numBytes = _streams.Read(cBytes, 0, cBytes.Length);
                             if (numBytes > 0)
                             {
-                                string cstring = _charEncoding.GetString(cBytes, 0, numBytes);
-                                contentStr.Append(cstring);
+                                contentStr.Write(cBytes, 0, numBytes);
                             }
                         }
                         catch (ConnectionException ce)
@@ -616,7 +616,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
                         }
                     } while (numBytes > 0);
 
-					content = _charEncoding.GetBytes(contentStr.ToString());
+					content = contentStr.ToArray();
 				}
 
 				body = content;

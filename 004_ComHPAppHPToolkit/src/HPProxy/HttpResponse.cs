@@ -20,11 +20,12 @@ namespace Com.HP.App.HPToolkit.HPProxy
 
 			currLine = headers[0];
 
-			string[] initialVals = currLine.Split(' ');
+			// The reason phrase is the rest of the status line; it may hold spaces or be missing.
+			string[] initialVals = currLine.Split(new char[] {' '}, 3);
 
 			m_responseVersion = initialVals[0];
 			m_responseCode = initialVals[1];
-			m_responseCodeMessage = initialVals[2];
+			m_responseCodeMessage = (initialVals.Length > 2) ? initialVals[2] : String.Empty;
 
 			for (int i = 1; i < headers.Length; ++i)
 			{

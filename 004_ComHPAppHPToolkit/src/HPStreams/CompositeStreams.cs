@@ -133,9 +133,9 @@ namespace Com.HP.App.HPToolkit.HPStreams
         /// <returns>The byte read as an int</returns>
         public override int Read()
         {
-            // -1 is returned when the channel is not open or the one-byte read reports failure.
-            // Otherwise the method returns the first element of the one-byte buffer as an int in
-            // the range 0 to 255.
+            // -1 is returned when the channel is not open or the one-byte read reports failure or
+            // no byte. Otherwise the method returns the first element of the one-byte buffer as an
+            // int in the range 0 to 255.
             int byteRead = -1;
 
             if (m_didChannelOpen == true)
@@ -145,9 +145,13 @@ namespace Com.HP.App.HPToolkit.HPStreams
                 // Goes through the three-argument overload, so even a single byte takes the
                 // scratch-array copy path.
                 byteRead = Read(oneByte, 0, 1);
-                if (byteRead != -1)
+                if (byteRead > 0)
                 {
                     byteRead = oneByte[0];
+                }
+                else
+                {
+                    byteRead = -1;
                 }
             }
             

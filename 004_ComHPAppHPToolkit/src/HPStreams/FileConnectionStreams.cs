@@ -56,7 +56,8 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		{
 			// The old stream is closed and dropped before the path is resolved, so a failed search
 			// leaves the connection closed.
-			m_streams.Close();
+			if (m_streams != null)
+				m_streams.Close();
 			m_streams = null;
 			string absoluteFilePath = GetFileStreamPath(m_basePath, Path);
 			if (absoluteFilePath != null) {

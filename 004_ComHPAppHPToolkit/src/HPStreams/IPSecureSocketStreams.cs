@@ -50,14 +50,14 @@ namespace Com.HP.App.HPToolkit.HPStreams
             // Set to client
             options.Entity = ConnectionEnd.Client;
             options.CommonName = hostAddr;
-            // Basic (no CRL/cert chain - authentication
-            options.VerificationType = CredentialVerification.None;
+            // The server certificate chain and its name are verified (no CRL check)
+            options.VerificationType = CredentialVerification.Auto;
             // Add a event handler for Verify method
             options.Verifier = new CertVerifyEventHandler(OnVerify);
             // No special flags for server certificate
             options.Flags = SecurityFlags.Default;
-            // Allow for RC4 and MD5
-            options.AllowedAlgorithms = SslAlgorithms.SSL3_RC4_128_WITH_MD5;
+            // Allow only secure cipher suites
+            options.AllowedAlgorithms = SslAlgorithms.SECURE_CIPHERS;
 
             return options;
         }
@@ -146,9 +146,13 @@ namespace Com.HP.App.HPToolkit.HPStreams
             // Call the other read function with a buff 
             returnCnt = this.Read( buffCnt );
 
-            if (returnCnt != 0)
+            if (returnCnt > 0)
             {
                 returnCnt = buffCnt[ 0 ];
+            }
+            else
+            {
+                returnCnt = -1;
             }
             return returnCnt;
         }

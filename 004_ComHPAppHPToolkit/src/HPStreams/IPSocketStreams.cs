@@ -27,6 +27,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		private string _address;
 		private int _portNum;
 		private int _timeout;
+		private bool _abandoned;
 		#endregion
 
 		#region Constructors
@@ -48,10 +49,14 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			startSocket.Join(timeout);
 
 			// A connect that throws inside StartSocket (whose Close nulls _clientSocket) and one
-			// that outlasts the wait both end here.
-			if (_clientSocket == null) {
-				Close();
-				throw new ConnectionException("IPSocketStreams constructor, Could not connect: " + _address);
+			// that outlasts the wait both end here; a connect that completes later is closed by
+			// StartSocket.
+			lock (this) {
+				if (_clientSocket == null) {
+					_abandoned = true;
+					Close();
+					throw new ConnectionException("IPSocketStreams constructor, Could not connect: " + _address);
+				}
 			}
 		}
 
@@ -85,6 +90,10 @@ namespace Com.HP.App.HPToolkit.HPStreams
 					_address,
 					((IPEndPoint)_clientSocket.GetSocket.LocalEndPoint).Port.ToString()
 					);				
+				lock (this) {
+					if (_abandoned)
+						Close();
+				}
 			}
 			catch (Exception e) {
 				DebugOutput.WriteLine(

@@ -253,6 +253,7 @@ namespace Com.HP.App.HPToolkit.HPXML
 				catch (System.Exception e)
 				{
                     HPTools.HPDebug.DebugOutput.WriteLine("DataSet exception: {0}", 1, e.Message);
+					dataSet = null;
 				}
 
 				return dataSet;

@@ -161,7 +161,7 @@ namespace Com.HP.App.HPToolkit.HPXML
             {
                 xpathExpression = xpathExpression.Substring(1);
             }
-            xpathExpression = xpathExpression.Replace("/", "/plsNS:");
+            xpathExpression = "plsNS:" + xpathExpression.Replace("/", "/plsNS:");
             retExpr = navigator.Compile(xpathExpression);
             retExpr.SetContext(namespaceManager);
             XPathNodeIterator nodeIterator = navigator.Select(retExpr);
@@ -188,7 +188,7 @@ namespace Com.HP.App.HPToolkit.HPXML
                 string s;
                 while((s = mapReader.ReadLine()) != null)
                 {
-                    if(s.Length < 1)
+                    if(s.IndexOf('=') < 0)
                         continue;
         
                     // Split every line into 2 tokens at the '='

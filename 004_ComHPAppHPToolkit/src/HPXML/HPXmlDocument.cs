@@ -151,10 +151,12 @@ namespace Com.HP.App.HPToolkit.HPXML
                         if (node.Name == "id")
                         {
                             lastChild = node.FirstChild;
-                            xmlBuf.Append("." + lastChild.Value);
+                            if (lastChild != null)
+                                xmlBuf.Append("." + lastChild.Value);
                             node = node.NextSibling;
                             ParseDeviceXML(node, new StringBuilder(xmlBuf.ToString()));
-                            node = node.NextSibling;
+                            if (node != null)
+                                node = node.NextSibling;
                         }
                         else
                         {

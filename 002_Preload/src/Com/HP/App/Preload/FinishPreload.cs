@@ -79,15 +79,20 @@ namespace Com.HP.App.Preload
             // Disable buttons
             btnBack.Enabled = false;
             btnFinish.Enabled = false;
-            // Must come first: HandleCommonFiles and PackageFiles both read the folder this step
-            // sets.
-            SetupInstallDirectory();
-            HandleCommonFiles();
-            PackageFiles();
-
-            // Re-enable buttons
-            btnBack.Enabled = true;
-            btnFinish.Enabled = true;
+            try
+            {
+                // Must come first: HandleCommonFiles and PackageFiles both read the folder this step
+                // sets.
+                SetupInstallDirectory();
+                HandleCommonFiles();
+                PackageFiles();
+            }
+            finally
+            {
+                // Re-enable buttons
+                btnBack.Enabled = true;
+                btnFinish.Enabled = true;
+            }
 
         }
 
@@ -388,8 +393,12 @@ namespace Com.HP.App.Preload
             {
                 // Only self-extracting builds reach this call; it passes the temp folder as the
                 // path and the user-entered PackageInstallPathName as the setup argument,
-                // alongside values taken from the config.
-                PackageResources("hpbsicfg.dll",_packageInstallPath,_preloadConfig.BaseExtractPath,_driver,String.Empty,_packageInstallPathName,_preloadConfig.SetupGUIDKey);
+                // alongside values taken from the config. A non-zero result means no package.
+                if (PackageResources("hpbsicfg.dll",_packageInstallPath,_preloadConfig.BaseExtractPath,_driver,String.Empty,_packageInstallPathName,_preloadConfig.SetupGUIDKey) != 0)
+                {
+                    OOVMessageBox.Show("Enterprise Install", "Could not build the package " + _packageInstallPathName + ".",
+                                       OOVMessageBoxButtons.Ok, OOVMessageBoxImageType.Error);
+                }
             }
         }
 

@@ -446,6 +446,8 @@ namespace Com.HP.App.Preload
                             System.IO.File.Copy(f,
                                         installedName.ToString(),
                                         true);
+                            if (FileCopiedHandlers != null)
+                                FileCopiedHandlers(this, new FileCopiedEventArgs(System.IO.Path.GetFileName(f), installedName.ToString()));
                             System.IO.File.SetAttributes(installedName.ToString(), System.IO.FileAttributes.Normal);
                         }
                     }
@@ -699,7 +701,14 @@ namespace Com.HP.App.Preload
                     DebugLog.LogToFile(">>>> Packaging files into EXE...");
                     // The port argument is always passed as an empty string. The packed folder is
                     // the temp folder, and the output is written to the user's chosen file name.
-                    PackageResources("hpbsicfg.dll", this._packageInstallPath, this._extractPath, _driver, string.Empty, this._packageInstallPathName, this._preloadConfig.SetupGUIDKey);
+                    // A non-zero result means no package was written.
+                    if (PackageResources("hpbsicfg.dll", this._packageInstallPath, this._extractPath, _driver, string.Empty, this._packageInstallPathName, this._preloadConfig.SetupGUIDKey) != 0)
+                    {
+                        DebugLog.LogToFile("Could not package files into {0}", _packageInstallPathName);
+                        if (FileCopiedHandlers != null)
+                            FileCopiedHandlers(this, new FileCopiedEventArgs("Packing", "Could not package files into " + _packageInstallPathName));
+                        return;
+                    }
 
                     if (FileCopiedHandlers != null)
                     {
