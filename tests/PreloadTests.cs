@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Com.HP.App.HPAppTools;
 using Com.HP.App.Preload;
 using Xunit;
 using File = System.IO.File;
@@ -181,6 +182,47 @@ namespace Tests
 
             Assert.False(File.Exists(package));
             Assert.Contains("Cannot copy pattern directory, ./CD/missing/, because it does not exist.", File.ReadAllText(DebugLog.LogFile));
+        }
+
+        [Fact]
+        public void FailedPackagingIsReportedAndNotCompleted()
+        {
+            // The output file name is a folder, so no package can be written there.
+            string folder = NewFolder();
+            Directory.CreateDirectory(folder);
+            List<string> events = new List<string>();
+            HandleResources resources = new HandleResources(null);
+            resources.FileCopied += (sender, e) => events.Add(e.File + ": " + e.Path);
+            resources.SetCopyDefaults("English", "WinXP", "PCL", folder, true, null);
+            resources.Start();
+            resources.DeleteTempPackageInstallPath();
+            Assert.Contains("Packing: Could not package files into " + folder, events);
+            Assert.DoesNotContain("Done: Package Complete", events);
+
+            string message = null;
+            Ui.Run(() =>
+            {
+                using (Ui.Every(() =>
+                {
+                    OOVMessageBox box = Ui.Open<OOVMessageBox>();
+                    if (box == null)
+                        return false;
+                    message = Ui.Find<Label>(box, "lblMessage").Text;
+                    Ui.Find<Button>(box, "btnOk").PerformClick();
+                    return true;
+                }))
+                {
+                    FinishPreload finish = new FinishPreload();
+                    finish.Language = "English";
+                    finish.OS = "WinXP";
+                    finish.Driver = "PCL";
+                    finish.SelfExtractingEXE = true;
+                    finish.PackageInstallPathName = folder;
+                    finish.PreloadData = resources.PreloadData;
+                    finish.Start();
+                }
+            });
+            Assert.Equal("Could not build the package " + folder + ".", message);
         }
     }
 }

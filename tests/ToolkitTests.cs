@@ -37,6 +37,17 @@ namespace Tests
             Assert.Equal("Quill100", finder.Parents["Quill200"]);
             Assert.Equal("FILE", finder["QUILL_100_DEMO"].connectionType);
             Assert.Null(finder["UNKNOWN"]);
+
+            // A model that only names its parent, and a list without models, are read too.
+            string products = Path.Combine(Path.GetTempPath(), "products-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(products, "A"));
+            Directory.CreateDirectory(Path.Combine(products, "B"));
+            File.WriteAllText(Path.Combine(products, "A/DriverList.xml"),
+                "<DriverList><Model name=\"Base\" /><Model name=\"Child\" inherits=\"Base\"><Driver>CHILD</Driver></Model></DriverList>");
+            File.WriteAllText(Path.Combine(products, "B/DriverList.xml"), "<DriverList />");
+            finder = new ModelFinder(products);
+            Assert.Equal("Child", finder["CHILD"].name);
+            Assert.Equal("Base", finder.Parents["Child"]);
         }
 
         [Fact]
@@ -221,6 +232,7 @@ namespace Tests
                 Path.Combine(DeviceStandIn.Products, "Quill100/XPathMapping.txt"), device.InheritanceList);
             Assert.True(xpath.Update("ConsumableStatus", -1));
             Assert.Equal("80", xpath.QueryStringNS("BlackLevel"));
+            Assert.Equal(1, xpath.GetXPathNavigatorNS("BlackLevel").Count);
             Assert.Equal("Low", xpath.QueryString("CyanState"));
             Assert.Equal(2, xpath.GetXPathNavigator("Consumables").Count);
             Assert.Throws<HPXMLException>(() => xpath.QueryString("Unmapped"));
@@ -241,6 +253,11 @@ namespace Tests
             Assert.Equal("Prêt", new StringFactory("GlobalStrings", "fr-FR").GetString("status.ready"));
             Assert.Equal("rtl", new StringFactory("GlobalStrings", "ar-SA").TextDirection);
             Assert.Equal("Device Toolkit", new StringFactory(null, "en-US").GetString("app.name"));
+
+            // Entries that name no culture are passed over; with none left, en-US is used.
+            Assert.Equal("fr-FR", new StringFactory("GlobalStrings", "*,fr;q=0.5").CurrentCulture.Name);
+            Assert.Equal("en-US", new StringFactory("GlobalStrings", "*").CurrentCulture.Name);
+            Assert.Equal("tw", new StringFactory("GlobalStrings", "zh-CHT").Country);
         }
 
         [Fact]
@@ -253,6 +270,10 @@ namespace Tests
             Assert.Equal("Quill 200 series", strings.GetString("model.family"));
             Assert.Equal("Found 2 pages", strings.GetString("pages.found", "2"));
             Assert.Equal("Key missing.key not found.", strings.GetString("missing.key"));
+
+            // An empty or unknown Accept-Language gives en-US.
+            Assert.Equal("US", new ClientStringFactory(null, "").Country);
+            Assert.Equal("Device Toolkit", new ClientStringFactory(null, "*").GetString("app.name"));
         }
 
         private class PollingClient : IFUSEvents
@@ -299,6 +320,7 @@ namespace Tests
             string text = "Café & Co 100% \u2713";
             Assert.Equal(text, URLDecoder.Decode(UTF8Encoder.Encode(text)));
             Assert.Equal("a b+c", URLDecoder.Decode("a+b%2Bc"));
+            Assert.Equal("Café", URLDecoder.Decode("Caf%E9", "ISO-8859-1"));
         }
 
         [Fact]

@@ -86,25 +86,44 @@ namespace Tests
             byte[] chunked = data.GetRawData("/hp/device/ConsumableStatus.xml", -1, out error);
             Assert.Equal(File.ReadAllBytes(Path.Combine(DeviceStandIn.Products, "Quill100/hp/device/ConsumableStatus.xml")), chunked);
 
-            // A reply with neither Content-Length nor chunks ends when the device closes.
+            // A reply with neither Content-Length nor chunks ends when the device closes; its
+            // bytes are kept as they came, and the status line's reason may hold spaces.
+            byte[] body = { (byte)'n', (byte)'o', 0xC3, 0xA9, 0xFF, 0x00 };
+            byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.0 200 All Good\r\nContent-Type: text/plain\r\n\r\n").Concat(body).ToArray();
+            ProxyReturnValue result = Exchange(reply);
+            Assert.Same(ErrorCodesFromProxy.errOK, result.GetErrorCode());
+            Assert.Equal(body, result.GetContent());
+            Assert.Equal("All Good", result.GetProxyHTTPResponse().GetResponseCodeMessage());
+            Assert.Equal("", new HttpResponse(new[] { "HTTP/1.1 200" }).GetResponseCodeMessage());
+
+            // A first attempt that gets no answer is retried, and the retry's reply is returned.
+            result = Exchange(new byte[0], reply);
+            Assert.Same(ErrorCodesFromProxy.errOK, result.GetErrorCode());
+            Assert.Equal(body, result.GetContent());
+        }
+
+        /// <summary>Sends one request through HttpProxy to a server that gives each connection the next reply.</summary>
+        private static ProxyReturnValue Exchange(params byte[][] replies)
+        {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Thread server = new Thread(() =>
             {
-                using (TcpClient client = listener.AcceptTcpClient())
+                foreach (byte[] reply in replies)
                 {
-                    NetworkStream stream = client.GetStream();
-                    stream.Read(new byte[4096], 0, 4096);
-                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: text/plain\r\n\r\nno length here");
-                    stream.Write(reply, 0, reply.Length);
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        NetworkStream stream = client.GetStream();
+                        stream.Read(new byte[4096], 0, 4096);
+                        stream.Write(reply, 0, reply.Length);
+                    }
                 }
             });
             server.Start();
             ProxyReturnValue result = new HttpProxy().ProcessRequest(
                 new IPConnectionStreams("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port), new HttpRequest("/x").Request, 3000);
             listener.Stop();
-            Assert.Same(ErrorCodesFromProxy.errOK, result.GetErrorCode());
-            Assert.Equal("no length here", Encoding.UTF8.GetString(result.GetContent()));
+            return result;
         }
 
         [Fact]
@@ -135,6 +154,14 @@ namespace Tests
         }
 
         [Fact]
+        public void DeviceThatAnswersAtItsAddressIsDiscoveredWithoutAMac()
+        {
+            ClientDevice device = _device.Device();
+            Assert.True(new DiscoverDevice(device).Discover());
+            Assert.True(new DiscoverDevice(device, "NETWORK", "127.0.0.1", null, null).Discover());
+        }
+
+        [Fact]
         public void DeviceIsFoundAgainThroughAStoredIPv6Address()
         {
             string portName = "ipv6-" + Guid.NewGuid().ToString("N");
@@ -155,6 +182,18 @@ namespace Tests
             ClientDevice device = DeviceStandIn.Device("QUILL_200", connection, address, _device.Port);
             Assert.True(device.IsDeviceConnected());
             Assert.Equal("QS1234567", SerialNumber(device));
+        }
+
+        [Fact]
+        public void CompositeUsbByteReadEndsWhenTheChannelGivesNoData()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            CompositeStreams stream = new CompositeStreams("usb-quill-" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            listener.AcceptTcpClient().Close();
+            listener.Stop();
+            Assert.Equal(-1, stream.Read());
+            stream.Close();
         }
 
         [Fact]
@@ -187,6 +226,16 @@ namespace Tests
             Assert.True(data.SetDynamicXMLElements("/hp/device/set/" + name, new ProductInformation { HostName = "local" }, -1, out error));
             string saved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MellaDor/ToolboxFX/SetXML", name);
             Assert.Contains("<HostName>local</HostName>", File.ReadAllText(saved));
+
+            // A page that is not found leaves the connection closed; a later reopen finds the next.
+            FileConnectionStreams files = new FileConnectionStreams("demo", DeviceStandIn.Products, device.InheritanceList);
+            files.Path = "hp/device/missing.xml";
+            files.OpenConnection(-1, false);
+            Assert.True(files.IsConnectionClosed());
+            files.Path = "hp/device/alerts.xml";
+            files.ReOpenConnection(-1, false);
+            Assert.False(files.IsConnectionClosed());
+            files.CloseConnection();
         }
 
         private byte[] WaitForJob(int job)
