@@ -59,7 +59,7 @@ namespace Com.HP.App.HPToolkit
 			}
 			catch(Exception efk) {
 				m_browserLocale = new CultureInfo("en-US");
-				DebugOutput.WriteLine("Error: " + efk.Message, 1);
+				DebugOutput.WriteLine("Error: " + efk.Message, DebugOutput.VMIN);
 			}
 
 			// Set the CurrentUICulture so that the correct .resources file can be loaded.  If this is not set,

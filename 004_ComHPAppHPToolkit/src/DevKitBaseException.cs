@@ -22,7 +22,7 @@ namespace Com.HP.App.HPToolkit
 		public DevKitBaseException( string msg ) : base(msg)
 			{
 				try {
-					Com.HP.App.HPTools.HPDebug.DebugOutput.WriteLine(msg, 1);
+					Com.HP.App.HPTools.HPDebug.DebugOutput.WriteLine(msg, Com.HP.App.HPTools.HPDebug.DebugOutput.VMIN);
 				}catch ( Exception ex )		{	}
 			}
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Com.HP.App.HPToolkit
 				// nothing is logged.
 				Com.HP.App.HPTools.HPDebug.DebugOutput.WriteLine(
 					"{0}\nInner Exception: {1}",
-					1,
+					Com.HP.App.HPTools.HPDebug.DebugOutput.VMIN,
 					msg,
 					e.Message
 					);

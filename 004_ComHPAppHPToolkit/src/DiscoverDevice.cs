@@ -227,7 +227,7 @@ namespace Com.HP.App.HPToolkit
         /// </summary>
         protected bool DidDeviceConnect()
         {
-            string lastError = "904";
+            string lastError = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
             HPStreams.ConnectionStreams streams = (ConnectionStreams)_theDevice["HTTPStreams"];
             string product = (string)_theDevice[ClientDevice.ProductPath];
@@ -244,7 +244,7 @@ namespace Com.HP.App.HPToolkit
                 lastError = xml.LastError;
             }
             // If the IP connection failed, a "904" gets put in memory, other petitions may log additional 904s
-            if (lastError != null && lastError.Equals("904"))
+            if (lastError != null && lastError.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection))
             {
                 return false;
             }

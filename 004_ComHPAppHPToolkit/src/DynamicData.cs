@@ -93,7 +93,7 @@ namespace Com.HP.App.HPToolkit
 			lock(this)
 			{
 				//default
-				error = "904";
+				error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
 				if(!_failed)
 				{
@@ -117,11 +117,11 @@ namespace Com.HP.App.HPToolkit
 					}
 					else
 					{
-						error = "904";
+						error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 					}
 
 					//check for network communication error
-					if(error != null && error.Equals("904")) 
+					if(error != null && error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection)) 
 					{
 						_tracker = new Thread(new ThreadStart(SetDeviceDisconnected));
 						_tracker.Start();
@@ -144,7 +144,7 @@ namespace Com.HP.App.HPToolkit
 			{
 
 				//defaults
-				error = "904";
+				error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
 				if(!_failed) 
 				{
@@ -170,7 +170,7 @@ namespace Com.HP.App.HPToolkit
 						}
 						else
 						{
-							error = "904";
+							error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 						}
 					}
 					else
@@ -179,7 +179,7 @@ namespace Com.HP.App.HPToolkit
 					}
 
 					//check for network communication error
-					if(error != null && error.Equals("904")) 
+					if(error != null && error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection)) 
 					{
 						_tracker = new Thread(new ThreadStart(SetDeviceDisconnected));
 						_tracker.Start();
@@ -201,7 +201,7 @@ namespace Com.HP.App.HPToolkit
 			//lock section since this can be an asynchronous request
 			lock(this)
 			{
-				error = "904";
+				error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
 				if(!_failed)
 				{
@@ -224,11 +224,11 @@ namespace Com.HP.App.HPToolkit
 					}
 					else
 					{
-						error = "904";
+						error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 					}
 
 					//check for network communication error
-					if(error != null && error.Equals("904")) 
+					if(error != null && error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection)) 
 					{
 						_tracker = new Thread(new ThreadStart(SetDeviceDisconnected));
 						_tracker.Start();
@@ -251,7 +251,7 @@ namespace Com.HP.App.HPToolkit
 			lock(this)
 			{
 
-				error = "904";
+				error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
 				if(!_failed)
 				{
@@ -274,11 +274,11 @@ namespace Com.HP.App.HPToolkit
 					}
 					else
 					{
-						error = "904";
+						error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 					}
 				
 					//check for network communication error
-					if(error != null && error.Equals("904")) 
+					if(error != null && error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection)) 
 					{
 						_tracker = new Thread(new ThreadStart(SetDeviceDisconnected));
 						_tracker.Start();
@@ -302,7 +302,7 @@ namespace Com.HP.App.HPToolkit
 			{
 				//defaults
 				byte[] response = null;
-				error = "904";
+				error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
 				if(!_failed)
 				{
@@ -319,7 +319,7 @@ namespace Com.HP.App.HPToolkit
 					}				
 
 					//check for network communication error
-					if(error != null && error.Equals("904"))
+					if(error != null && error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection))
 					{	
 						_tracker = new Thread(new ThreadStart(SetDeviceDisconnected));
 						_tracker.Start();
@@ -342,7 +342,7 @@ namespace Com.HP.App.HPToolkit
 			//lock section since this can be an asynchronous request
 			lock(this)
 			{
-				error = "904";
+				error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
 				if(!_failed)
 				{
@@ -359,7 +359,7 @@ namespace Com.HP.App.HPToolkit
 					}
 
 					//check for network communication error
-					if(error != null && error.Equals("904"))
+					if(error != null && error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection))
 					{	
 						_tracker = new Thread(new ThreadStart(SetDeviceDisconnected));
 						_tracker.Start();
@@ -383,7 +383,7 @@ namespace Com.HP.App.HPToolkit
 			lock(this)
 			{
 
-				error = "904";
+				error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
 				if(!_failed)
 				{
@@ -400,7 +400,7 @@ namespace Com.HP.App.HPToolkit
 					}
 
 					//check for network communication error
-					if(error != null && error.Equals("904"))
+					if(error != null && error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection))
 					{	
 						_tracker = new Thread(new ThreadStart(SetDeviceDisconnected));
 						_tracker.Start();
@@ -424,7 +424,7 @@ namespace Com.HP.App.HPToolkit
 			lock(this)
 			{
 
-				error = "904";
+				error = IHPToolkit_ErrorConstants.ProxyNoConnection;
 
 				if(!_failed)
 				{
@@ -441,7 +441,7 @@ namespace Com.HP.App.HPToolkit
 					}
 
 					//check for network communication error
-					if(error != null && error.Equals("904"))
+					if(error != null && error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection))
 					{	
 						_tracker = new Thread(new ThreadStart(SetDeviceDisconnected));
 						_tracker.Start();
@@ -456,11 +456,11 @@ namespace Com.HP.App.HPToolkit
 		/// </summary>
 		public void EnablePolling()
 		{
-			DebugOutput.WriteLine(">>> DynamicData.ActivatePolling for device: {0}", 4, new object[]{_theDevice.PortName});
+			DebugOutput.WriteLine(">>> DynamicData.ActivatePolling for device: {0}", DebugOutput.TRACE_INFO, new object[]{_theDevice.PortName});
 
 			if (_devicePollingTimer != null)
 			{
-				DebugOutput.WriteLine("DynamicData.ActivatePolling: re-enabling polling for device: {0}", 3, new object[]{_theDevice.PortName});
+				DebugOutput.WriteLine("DynamicData.ActivatePolling: re-enabling polling for device: {0}", DebugOutput.VMMED, new object[]{_theDevice.PortName});
 				// Reset the timer to the polling interval and start it again
 				int interval = (int)Preferences.GetValue("ConnectionPollRate");
 				_devicePollingTimer.Interval = interval;
@@ -473,11 +473,11 @@ namespace Com.HP.App.HPToolkit
 		/// </summary>
 		public void SuspendPolling()
 		{
-			DebugOutput.WriteLine(">>> DynamicData.SuspendPolling for device: {0}", 4, new object[]{_theDevice.PortName});
+			DebugOutput.WriteLine(">>> DynamicData.SuspendPolling for device: {0}", DebugOutput.TRACE_INFO, new object[]{_theDevice.PortName});
 
 			if (_devicePollingTimer != null)
 			{
-				DebugOutput.WriteLine("DynamicData.SuspendPolling: shutting down polling for device: {0}", 3, new object[]{_theDevice.PortName});
+				DebugOutput.WriteLine("DynamicData.SuspendPolling: shutting down polling for device: {0}", DebugOutput.VMMED, new object[]{_theDevice.PortName});
 				// Toggle the timer to false
 				this._devicePollingTimer.Enabled = false;
 			}
@@ -542,7 +542,7 @@ namespace Com.HP.App.HPToolkit
 				}
 				catch(Exception ex)
 				{
-					DebugOutput.WriteLine("DynamicData.CheckDeviceConnection, Exception from I/O: {0}", 3, new object[]{ex.Message});
+					DebugOutput.WriteLine("DynamicData.CheckDeviceConnection, Exception from I/O: {0}", DebugOutput.VMMED, new object[]{ex.Message});
 				}
 
 				//cleanup memory allocations
@@ -562,7 +562,7 @@ namespace Com.HP.App.HPToolkit
 
 			if (!_failed && DeviceConnected != null)
 			{
-				DebugOutput.WriteLine("DynamicData.CheckDeviceConnection, internal polling connection to device SUCCEEDED.  Notifying listeners the device is online.", 3);
+				DebugOutput.WriteLine("DynamicData.CheckDeviceConnection, internal polling connection to device SUCCEEDED.  Notifying listeners the device is online.", DebugOutput.VMMED);
 
 				// explicitly retrieve the deviceID
 				_theDevice.RefreshDeviceID();
@@ -580,11 +580,11 @@ namespace Com.HP.App.HPToolkit
 			{
 				// explicitly retrieve the deviceID
 				_theDevice.RefreshDeviceID();
-				DebugOutput.WriteLine("DynamicData.CheckDeviceConnection, internal polling connection to device SUCCEEDED.  No one registered for device communication callback.", 3);
+				DebugOutput.WriteLine("DynamicData.CheckDeviceConnection, internal polling connection to device SUCCEEDED.  No one registered for device communication callback.", DebugOutput.VMMED);
 			}
 			else
 			{
-				DebugOutput.WriteLine("DynamicData.CheckDeviceConnection, internal polling connection to device FAILED.", 3);
+				DebugOutput.WriteLine("DynamicData.CheckDeviceConnection, internal polling connection to device FAILED.", DebugOutput.VMMED);
 			}
 		}//End CheckDeviceConnection
 
@@ -615,7 +615,7 @@ namespace Com.HP.App.HPToolkit
 					error = dynXml.LastError;
 
 					// are we offline?
-					if (error.Equals("904") && (_theDevice.IsNetworkConnected()))
+					if (error.Equals(IHPToolkit_ErrorConstants.ProxyNoConnection) && (_theDevice.IsNetworkConnected()))
 					{
                         //if ip address has changed then use last seen device's ip address to search for printer at that address
                         string[] addresses = _theDevice.ModelInformation.IPv6Addresses;
@@ -654,7 +654,7 @@ namespace Com.HP.App.HPToolkit
 			Mutex mutex = new Mutex();
 			bool isUpdateTime = false;
 
-			DebugOutput.WriteLine("DynamicData:RefreshMemory Called.", 3);
+			DebugOutput.WriteLine("DynamicData:RefreshMemory Called.", DebugOutput.VMMED);
 
 			try
 			{
@@ -668,7 +668,7 @@ namespace Com.HP.App.HPToolkit
 
 				if(isUpdateTime)
 				{
-					DebugOutput.WriteLine("DynamicData:RefreshMemory Executed at Time: {0}.", 3, new object[]{DateTime.Now.TimeOfDay.ToString()});
+					DebugOutput.WriteLine("DynamicData:RefreshMemory Executed at Time: {0}.", DebugOutput.VMMED, new object[]{DateTime.Now.TimeOfDay.ToString()});
 				
 					try
 					{
@@ -687,14 +687,14 @@ namespace Com.HP.App.HPToolkit
 					}
 					catch(Exception ex)
 					{
-						DebugOutput.WriteLine("DynamicData.RefreshMemory(): {0}", 3, new object[]{ex.Message});
+						DebugOutput.WriteLine("DynamicData.RefreshMemory(): {0}", DebugOutput.VMMED, new object[]{ex.Message});
 					}	//End try/catch
 				}//End if
 				mutex.ReleaseMutex();
 			}
 			catch(Exception e)
 			{
-				DebugOutput.WriteLine("DynamicData:RefreshMemory: " + e.Message, 3);
+				DebugOutput.WriteLine("DynamicData:RefreshMemory: " + e.Message, DebugOutput.VMMED);
 			}//End try/catch
 		}//End RefreshMemory
 

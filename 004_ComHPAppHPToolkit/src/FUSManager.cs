@@ -25,7 +25,7 @@ namespace Com.HP.App.HPToolkit
             {
                 DevicePolling += new DevicePollingEventHandler(fusClient.FUSCallBack);
                 AddRegistrar(fusClient.GetType().FullName);
-                DebugOutput.WriteLine("FUSManager.Register(): {0} has registered.", 3, fusClient.GetType().FullName);
+                DebugOutput.WriteLine("FUSManager.Register(): {0} has registered.", DebugOutput.VMMED, fusClient.GetType().FullName);
             }
         }
 
@@ -37,12 +37,12 @@ namespace Com.HP.App.HPToolkit
                 {
                     DevicePolling -= new DevicePollingEventHandler(fusClient.FUSCallBack);
                     RemoveRegistrar(fusClient.GetType().FullName);
-                    DebugOutput.WriteLine("FUSManager.UnRegister(): {0} has unregistered.", 3, fusClient.GetType().FullName);
+                    DebugOutput.WriteLine("FUSManager.UnRegister(): {0} has unregistered.", DebugOutput.VMMED, fusClient.GetType().FullName);
                 }
             }
             else
             {
-                DebugOutput.WriteLine("FUSManager.UnRegister(): Called with: {0}.  _registrarList is null.", 3, fusClient.GetType().FullName);
+                DebugOutput.WriteLine("FUSManager.UnRegister(): Called with: {0}.  _registrarList is null.", DebugOutput.VMMED, fusClient.GetType().FullName);
             }
         }
 

@@ -33,7 +33,7 @@ namespace Com.HP.App.HPToolkit
 			catch (FileNotFoundException e)
 			{
 				string strError = "File Not Found: " + m_fileName + ", " + e.Message;
-				DebugOutput.WriteLine(strError, 5);
+				DebugOutput.WriteLine(strError, DebugOutput.VMAX);
 				success = false;
 			}
 
@@ -52,7 +52,7 @@ namespace Com.HP.App.HPToolkit
 				catch (ConnectionException e)
 				{
 					string strError = "No connection: " + e.Message;
-					DebugOutput.WriteLine(strError, 5);
+					DebugOutput.WriteLine(strError, DebugOutput.VMAX);
 					success = false;
 				}
 			}
@@ -66,7 +66,7 @@ namespace Com.HP.App.HPToolkit
 				catch (ConnectionException e)
 				{
 					string strError = "Unable to connect to device on port: " + m_streamConnection + ", " + e.Message;
-					DebugOutput.WriteLine(strError, 5);
+					DebugOutput.WriteLine(strError, DebugOutput.VMAX);
 					success = false;
 				}
 			}
@@ -103,7 +103,7 @@ namespace Com.HP.App.HPToolkit
 			}
 			catch (ConnectionException e)
 			{
-				DebugOutput.WriteLine("Could not print " + m_fileName + ": " + e.Message, 5);
+				DebugOutput.WriteLine("Could not print " + m_fileName + ": " + e.Message, DebugOutput.VMAX);
 			}
 			finally
 			{

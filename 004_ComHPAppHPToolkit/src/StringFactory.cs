@@ -51,7 +51,7 @@ namespace Com.HP.App.HPToolkit
                 }
             } catch (Exception e) {
                 m_browserLocale = new CultureInfo("en-US");
-                DebugOutput.WriteLine("Error: "+ e.Message, 1);
+                DebugOutput.WriteLine("Error: "+ e.Message, DebugOutput.VMIN);
             }
 
             if ((preferred.Name.Equals("zh-CHT")) || (preferred.Name.Equals("zh-CHS"))) {
@@ -201,7 +201,7 @@ namespace Com.HP.App.HPToolkit
                     return str;
                 }
             } catch (Exception e) {
-                DebugOutput.WriteLine(e.Message, 3);
+                DebugOutput.WriteLine(e.Message, DebugOutput.VMMED);
                 return new System.Text.StringBuilder("Key " + element + " not found.").ToString();
             }
         }
@@ -228,7 +228,7 @@ namespace Com.HP.App.HPToolkit
                     }
                 }
             } catch (Exception e) {
-                DebugOutput.WriteLine(e.Message, 3);
+                DebugOutput.WriteLine(e.Message, DebugOutput.VMMED);
                 return null;
             }
         }
@@ -270,7 +270,7 @@ namespace Com.HP.App.HPToolkit
 
                 return null;
             } catch (Exception e) {
-                DebugOutput.WriteLine(e.Message, 3);
+                DebugOutput.WriteLine(e.Message, DebugOutput.VMMED);
                 return null;
             }
         }

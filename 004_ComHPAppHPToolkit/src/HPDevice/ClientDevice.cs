@@ -271,7 +271,7 @@ namespace Com.HP.App.HPToolkit.HPDevice
 					}
 					catch (Exception rm)
 					{
-						DebugOutput.WriteLine("Exception occurred while removing device {0}: {1}", 1, PortName, rm.Message);
+						DebugOutput.WriteLine("Exception occurred while removing device {0}: {1}", DebugOutput.VMIN, PortName, rm.Message);
 					}
 				}
 			}

@@ -211,7 +211,7 @@ namespace Com.HP.App.HPToolkit.HPDevice {
                                 object newObject = Activator.CreateInstance(newType, parameterValues);
                                 BaseSet(objectName, newObject);
                             } catch (Exception e) {
-                                DebugOutput.WriteLine("Failed to load {0}: {1}", 1, objectName, e.Message);
+                                DebugOutput.WriteLine("Failed to load {0}: {1}", DebugOutput.VMIN, objectName, e.Message);
                             }
                         }
                     }
@@ -303,7 +303,7 @@ namespace Com.HP.App.HPToolkit.HPDevice {
 					return o;
 				} catch(Exception e) {
 					DebugOutput.WriteLine("---> Device.DynamicObj:  Error: "
-						+e.Message, 1);
+						+e.Message, DebugOutput.VMIN);
 					throw e;
 				} finally {
 					xmlIn.Close();
@@ -359,7 +359,7 @@ namespace Com.HP.App.HPToolkit.HPDevice {
 						key +
 						" does not exist. Performing ParseLoad()" +
 						" to retrieve from device (" +
-						m_address + ") definition", 1);
+						m_address + ") definition", DebugOutput.VMIN);
 					if (!m_deviceLoaded) {
 						if (m_modelInheritance != null && m_modelInheritance.Count > 0) {
 							LoadModelList(m_devBasePath, false);

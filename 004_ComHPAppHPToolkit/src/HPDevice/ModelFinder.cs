@@ -158,7 +158,7 @@ namespace Com.HP.App.HPToolkit.HPDevice
                 catch (Exception e)
                 {
                     // Errors are logged and then rethrown, so one bad file aborts the whole load.
-                    DebugOutput.WriteLine("---> Device.DynamicObj:  Error: " + e.Message, 1);
+                    DebugOutput.WriteLine("---> Device.DynamicObj:  Error: " + e.Message, DebugOutput.VMIN);
                     throw e;
                 }
                 finally

@@ -62,7 +62,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
 			// Process Request.
 			HttpRequest request = new HttpRequest(target, elements, true);
 			string req = request.Request;
-			DebugOutput.WriteLine("Target request = {0}", 5, new object[]{req});
+			DebugOutput.WriteLine("Target request = {0}", DebugOutput.VMAX, new object[]{req});
 
 			this._response = this._ewsProxy.ProcessRequest(this._connection, req, timeout);
 

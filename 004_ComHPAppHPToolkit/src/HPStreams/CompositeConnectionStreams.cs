@@ -44,21 +44,21 @@ namespace Com.HP.App.HPToolkit.HPStreams
 					m_numWaitingThreads++;
 
 					// wait for m_address to be freed
-					HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.OpenConnection(): (" + m_address + ") , PORT ALREADY IN USE, increasing waiting thread count to " + m_numWaitingThreads, 5);
+					HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.OpenConnection(): (" + m_address + ") , PORT ALREADY IN USE, increasing waiting thread count to " + m_numWaitingThreads, HPTools.HPDebug.DebugOutput.VMAX);
 					try
 					{
 						Monitor.Wait(this);
 					}
 					catch(Exception e)
 					{
-						HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStream.OpenConnection(): (" + m_address + ") Thread Exception: " + e.Message + "\nCurrent waiting thread count is " + m_numWaitingThreads, 1);
+						HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStream.OpenConnection(): (" + m_address + ") Thread Exception: " + e.Message + "\nCurrent waiting thread count is " + m_numWaitingThreads, HPTools.HPDebug.DebugOutput.VMIN);
 					}
-					HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStream.OpenConnection(): (" + m_address + ") waiting thread is free, current waiting thread count is " + m_numWaitingThreads, 5);
+					HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStream.OpenConnection(): (" + m_address + ") waiting thread is free, current waiting thread count is " + m_numWaitingThreads, HPTools.HPDebug.DebugOutput.VMAX);
 				}
 				else
 				{
 					// free, then securesocket goes to this port
-					HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.OpenConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Opening connection...", 5);	
+					HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.OpenConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Opening connection...", HPTools.HPDebug.DebugOutput.VMAX);	
 			
 					// create an appropriate stream type, and mashup the table pieces
 					m_streams = new CompositeStreams(m_address);
@@ -75,7 +75,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		{
 			lock(this)
 			{
-				HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.CloseConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Closing connection...", 5);
+				HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.CloseConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Closing connection...", HPTools.HPDebug.DebugOutput.VMAX);
 
 				// if no one is using the port
 				if (m_numWaitingThreads == 0)
@@ -89,7 +89,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 						}
 						catch(ConnectionException e)
 						{
-							HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.CloseConnections(): (" + m_address + ") , Closing connection failed! - {0}", 1, e.Message);
+							HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.CloseConnections(): (" + m_address + ") , Closing connection failed! - {0}", HPTools.HPDebug.DebugOutput.VMIN, e.Message);
 						}
 						finally
 						{
@@ -99,7 +99,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 				}
 				else // threads are waiting to open the port
 				{
-					HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.CloseConnection: (" + m_address + ") in close(), since there are threads waiting to open a connection, decrease thread count and notify next thread to proceed.", 5);
+					HPTools.HPDebug.DebugOutput.WriteLine("-------> CompositeConnectionStreams.CloseConnection: (" + m_address + ") in close(), since there are threads waiting to open a connection, decrease thread count and notify next thread to proceed.", HPTools.HPDebug.DebugOutput.VMAX);
 
 					// ok to open, set closed, wait threads decrease, and notify a thread (n_n)yes
 					// blocking threads get a chance

@@ -78,7 +78,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                     // running while this thread is inside Wait hands the stream over instead of
                     // closing it.
                     m_numWaitingThreads++;
-                    DebugOutput.WriteLine("-------> Dot4ConnectionStreams.OpenConnection(): (" + m_address + ") , PORT ALREADY IN USE, increasing waiting thread count to " + m_numWaitingThreads, 5);
+                    DebugOutput.WriteLine("-------> Dot4ConnectionStreams.OpenConnection(): (" + m_address + ") , PORT ALREADY IN USE, increasing waiting thread count to " + m_numWaitingThreads, DebugOutput.VMAX);
 
                     try
                     {
@@ -91,15 +91,15 @@ namespace Com.HP.App.HPToolkit.HPStreams
                     {
                         // An exception from the wait is only logged, and the caller proceeds as
                         // though the port had been handed over.
-                        DebugOutput.WriteLine("-------> Dot4ConnectionStream.OpenConnection(): (" + m_address + ") Thread Exception: " + e.Message + "\nCurrent waiting thread count is " + m_numWaitingThreads, 1);
+                        DebugOutput.WriteLine("-------> Dot4ConnectionStream.OpenConnection(): (" + m_address + ") Thread Exception: " + e.Message + "\nCurrent waiting thread count is " + m_numWaitingThreads, DebugOutput.VMIN);
                     }
 
-                    DebugOutput.WriteLine("-------> Dot4ConnectionStream.OpenConnection(): (" + m_address + ") waiting thread is free, current waiting thread count is " + m_numWaitingThreads, 5);
+                    DebugOutput.WriteLine("-------> Dot4ConnectionStream.OpenConnection(): (" + m_address + ") waiting thread is free, current waiting thread count is " + m_numWaitingThreads, DebugOutput.VMAX);
 
                 }
                 else
                 {
-                    DebugOutput.WriteLine("-------> Dot4ConnectionStreams.OpenConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Opening connection...", 5);
+                    DebugOutput.WriteLine("-------> Dot4ConnectionStreams.OpenConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Opening connection...", DebugOutput.VMAX);
 
                     // The timeout argument is not passed on. The stream is built from the device
                     // id, port number, service name and a fixed true.
@@ -121,7 +121,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
             {
                 /* First try to close the connection, 
                  * after this socket should be available to other processes */
-                DebugOutput.WriteLine("-------> Dot4ConnectionStreams.CloseConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Closing connection...", 5);
+                DebugOutput.WriteLine("-------> Dot4ConnectionStreams.CloseConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Closing connection...", DebugOutput.VMAX);
                 // Example: with one user and no waiters, the stream is closed and the state goes
                 // to CLOSED. With two waiters queued, the first two closes only hand the stream
                 // over, and the third close actually closes it.
@@ -137,7 +137,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                         }
                         catch (ConnectionException e)
                         {
-                            DebugOutput.WriteLine("-------> Dot4ConnectionStreams.CloseConnections(): (" + m_address + ") , Closing connection failed! - {0}", 1, e.Message);
+                            DebugOutput.WriteLine("-------> Dot4ConnectionStreams.CloseConnections(): (" + m_address + ") , Closing connection failed! - {0}", DebugOutput.VMIN, e.Message);
                         }
                         finally
                         {
@@ -148,7 +148,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                 }
                 else //there are threads waiting. decrease the waiting thread count and notify this next thread.
                 {
-                    DebugOutput.WriteLine("-------> Dot4ConnectionStreams.CloseConnection: (" + m_address + ") in close(), since there are threads waiting to open a connection, decrease thread count and notify next thread to proceed.", 5);
+                    DebugOutput.WriteLine("-------> Dot4ConnectionStreams.CloseConnection: (" + m_address + ") in close(), since there are threads waiting to open a connection, decrease thread count and notify next thread to proceed.", DebugOutput.VMAX);
                     // The stream stays open because the pulsed waiter continues with it. The count
                     // reaches 0 only when the last waiter is released.
                     m_numWaitingThreads--;

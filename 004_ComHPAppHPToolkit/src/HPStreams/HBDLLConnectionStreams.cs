@@ -31,8 +31,8 @@ namespace Com.HP.App.HPToolkit.HPStreams
         {
 
             // Only logs. No stream is created until OpenConnection runs.
-            DebugOutput.WriteLine("HBDLLConnectionStreams - device Address = {0} >>", 3, deviceAddress);
-            DebugOutput.WriteLine("HBDLLConnectionStreams <<", 3);
+            DebugOutput.WriteLine("HBDLLConnectionStreams - device Address = {0} >>", DebugOutput.VMMED, deviceAddress);
+            DebugOutput.WriteLine("HBDLLConnectionStreams <<", DebugOutput.VMMED);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                     // that runs while this thread has released the lock inside Wait sees a waiter
                     // and hands the stream over instead of closing it.
                     m_numWaitingThreads++;
-                    DebugOutput.WriteLine("-------> IPConnectionStreams.OpenConnection(): (" + m_address + ") , PORT ALREADY IN USE, increasing waiting thread count to " + m_numWaitingThreads, 5);
+                    DebugOutput.WriteLine("-------> IPConnectionStreams.OpenConnection(): (" + m_address + ") , PORT ALREADY IN USE, increasing waiting thread count to " + m_numWaitingThreads, DebugOutput.VMAX);
                     try
                     {
                          // Wait releases the lock and blocks until a CloseConnection pulses, then
@@ -83,9 +83,9 @@ namespace Com.HP.App.HPToolkit.HPStreams
                     {
                         // An exception from the wait is only logged, and the method then returns
                         // as if the port had been handed over.
-                        DebugOutput.WriteLine("-------> IPConnectionStreams.OpenConnection(): (" + m_address + ") Thread Exception: " + e.Message + "\nCurrent waiting thread count is " + m_numWaitingThreads, 1);
+                        DebugOutput.WriteLine("-------> IPConnectionStreams.OpenConnection(): (" + m_address + ") Thread Exception: " + e.Message + "\nCurrent waiting thread count is " + m_numWaitingThreads, DebugOutput.VMIN);
                     }
-                    DebugOutput.WriteLine("-------> IPConnectionStreams.OpenConnection(): (" + m_address + ") waiting thread is free, current waiting thread count is " + m_numWaitingThreads, 5);
+                    DebugOutput.WriteLine("-------> IPConnectionStreams.OpenConnection(): (" + m_address + ") waiting thread is free, current waiting thread count is " + m_numWaitingThreads, DebugOutput.VMAX);
                     
                 }
                 else 
@@ -93,7 +93,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                     /* It creates a secure data stream, 
                      *   unless secure attribute is specified as false . */
                     
-                    DebugOutput.WriteLine("-------> IPConnectionStreams.OpenConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Opening connection...", 5);
+                    DebugOutput.WriteLine("-------> IPConnectionStreams.OpenConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Opening connection...", DebugOutput.VMAX);
 
                     // The secure stream is built from the address and timeout only. m_portNum is
                     // used just for the plain socket stream.
@@ -124,7 +124,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
             {
                 /* First try to close the connection, 
                  * after this socket should be available to other processes */
-                DebugOutput.WriteLine("-------> IPConnectionStreams.CloseConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Closing connection...", 5);
+                DebugOutput.WriteLine("-------> IPConnectionStreams.CloseConnection(): (" + m_address + ") , current waiting thread count is " + m_numWaitingThreads + ", Closing connection...", DebugOutput.VMAX);
                 // Example: A opens; B and C call OpenConnection and wait, so the count is 2. A
                 // closes: the count drops to 1 and B resumes. B closes: the count drops to 0 and C
                 // resumes. C closes: the count is 0 and the state is OPENED, so the stream is
@@ -142,7 +142,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                         }
                         catch (ConnectionException  e)
                         {
-                            DebugOutput.WriteLine("-------> IPConnectionStreams.CloseConnections(): (" + m_address + ") , Closing connection failed! - {0}", 1, e.Message);
+                            DebugOutput.WriteLine("-------> IPConnectionStreams.CloseConnections(): (" + m_address + ") , Closing connection failed! - {0}", DebugOutput.VMIN, e.Message);
                         }
                         finally
                         {
@@ -154,7 +154,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                 else //there are threads waiting. decrease the waiting thread count and notify this next thread.
                 {
 
-                    DebugOutput.WriteLine("-------> IPConnectionStreams.CloseConnection: (" + m_address + ") in close(), since there are threads waiting to open a connection, decrease thread count and notify next thread to proceed.", 3);
+                    DebugOutput.WriteLine("-------> IPConnectionStreams.CloseConnection: (" + m_address + ") in close(), since there are threads waiting to open a connection, decrease thread count and notify next thread to proceed.", DebugOutput.VMMED);
                     // The stream stays open here because the woken waiter continues with it.
                     m_numWaitingThreads--;
                     // Pulse wakes at most one waiter. That thread can proceed only after this lock

@@ -52,7 +52,7 @@ namespace Com.HP.App.HPToolkit.HPXML
 				{ 
 					// A null value makes Split throw, which takes the same log-and-rethrow path as
 					// a missing comma.
-					DebugOutput.WriteLine( "---> DynamicXML.TargetTypeName: " + m_connection.Address + " Error: " + e.Message, 1);
+					DebugOutput.WriteLine( "---> DynamicXML.TargetTypeName: " + m_connection.Address + " Error: " + e.Message, DebugOutput.VMIN);
 					throw e;
 				} 
 			}

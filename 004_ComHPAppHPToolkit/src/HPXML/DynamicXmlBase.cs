@@ -45,8 +45,8 @@ namespace Com.HP.App.HPToolkit.HPXML
 			}
 			catch (System.Exception ex)
 			{
-				HPTools.HPDebug.DebugOutput.WriteLine("---> DynamicXML.Update() problem: " + ex.Message, 1);
-				m_lastError = "904";
+				HPTools.HPDebug.DebugOutput.WriteLine("---> DynamicXML.Update() problem: " + ex.Message, HPTools.HPDebug.DebugOutput.VMIN);
+				m_lastError = IHPToolkit_ErrorConstants.ProxyNoConnection;
 			}
 
 			if (m_lastError == null)
@@ -91,7 +91,7 @@ namespace Com.HP.App.HPToolkit.HPXML
 				}
 				catch (System.Exception ex)
 				{
-					HPTools.HPDebug.DebugOutput.WriteLine("---> DynamicXmlBase.TargetTypeName: " + m_connection.Address + " Error: " + ex.Message, 1);
+					HPTools.HPDebug.DebugOutput.WriteLine("---> DynamicXmlBase.TargetTypeName: " + m_connection.Address + " Error: " + ex.Message, HPTools.HPDebug.DebugOutput.VMIN);
 					throw ex;
 				}
 				m_targetTypeName = value;
@@ -147,7 +147,7 @@ namespace Com.HP.App.HPToolkit.HPXML
 			}
 			catch(System.Exception e)
 			{
-				HPTools.HPDebug.DebugOutput.WriteLine("---> DynamicXmlBase.GetXmlUrl(), (" + m_connection.Address + "), " + e.Message, 1);
+				HPTools.HPDebug.DebugOutput.WriteLine("---> DynamicXmlBase.GetXmlUrl(), (" + m_connection.Address + "), " + e.Message, HPTools.HPDebug.DebugOutput.VMIN);
 				throw e;
 			}
 			finally
@@ -252,7 +252,7 @@ namespace Com.HP.App.HPToolkit.HPXML
 				}
 				catch (System.Exception e)
 				{
-                    HPTools.HPDebug.DebugOutput.WriteLine("DataSet exception: {0}", 1, e.Message);
+                    HPTools.HPDebug.DebugOutput.WriteLine("DataSet exception: {0}", HPTools.HPDebug.DebugOutput.VMIN, e.Message);
 					dataSet = null;
 				}
 
@@ -295,7 +295,7 @@ namespace Com.HP.App.HPToolkit.HPXML
 				}
 				catch (System.Exception ex)
 				{
-					HPTools.HPDebug.DebugOutput.WriteLine("---> DynamicXMLDataSet.TargetTypeName: " + m_connection.Address + " Error: " + ex.Message, 1);
+					HPTools.HPDebug.DebugOutput.WriteLine("---> DynamicXMLDataSet.TargetTypeName: " + m_connection.Address + " Error: " + ex.Message, HPTools.HPDebug.DebugOutput.VMIN);
 				throw ex;
 
 				}

@@ -210,8 +210,8 @@ namespace Com.HP.App.HPToolkit.HPXML
             }
             catch (Exception ex)
             {
-                DebugOutput.WriteLine("File does not exist: {0}", 1, ex.Message);
-                m_lastError = "404";
+                DebugOutput.WriteLine("File does not exist: {0}", DebugOutput.VMIN, ex.Message);
+                m_lastError = IHPToolkit_ErrorConstants.ProxyHTTP404;
             }
         }
 
