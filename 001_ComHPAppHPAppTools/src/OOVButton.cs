@@ -69,13 +69,13 @@ namespace Com.HP.App.HPAppTools
             //measure size of text in button
             SizeF textSize = e.Graphics.MeasureString(strText, objFont, Width ,stringformat);
             //this will give you the center of the text on the x-axis
-            float textXCenter = (float)textSize.Width / 2;
+            float textXCenter = textSize.Width / 2;
             //a little boring math here... this will give you the center of the button
             int buttonXCenter = Width / 2;
             //this simply subtracts the textCenter from buttonCenter to move the text over that value centering text horizontally
             float textXCoord = buttonXCenter - textXCenter;
             //this will give you the center of the text on the y-axis, this works just like the x-axis
-            float textYCenter = (float)textSize.Height / 2;
+            float textYCenter = textSize.Height / 2;
             int buttonYCenter = Height / 2;
             float textYCoord = buttonYCenter - textYCenter;
 

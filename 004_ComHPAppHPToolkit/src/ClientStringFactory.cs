@@ -13,7 +13,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Resources;
-using System.Text;
 using System.Threading;
 
 namespace Com.HP.App.HPToolkit
@@ -41,13 +40,13 @@ namespace Com.HP.App.HPToolkit
 		public ClientStringFactory(string propertiesFilename, string locales) {
 			CultureInfo prefLocale = RetrievePreferredCulture(locales);
 			if(propertiesFilename == null) {
-				propertiesFilename = new StringBuilder("GlobalStrings").ToString();
+				propertiesFilename = "GlobalStrings";
 			}
 			if (prefLocale == null) {
 				prefLocale = new CultureInfo("en-US");
 			}
 
-			m_PropertiesFilename = new StringBuilder(propertiesFilename).ToString();
+			m_PropertiesFilename = propertiesFilename;
 
 			try {
 				// Rebuilds the culture from its two-letter language and region, e.g. en-US gives
@@ -211,13 +210,13 @@ namespace Com.HP.App.HPToolkit
 				// A key missing from both sources yields placeholder text, never null, so callers
 				// always get a string.
 				if (ret == null)
-					return new StringBuilder("Key " + element + " not found.").ToString();
+					return "Key " + element + " not found.";
 				else
 					return ret;
 			}
 			catch(Exception e) {
 				DebugOutput.WriteLine(e.Message, (int)LoggingLevel.ERROR);
-				return new StringBuilder("Key " + element + " not found.").ToString();
+				return "Key " + element + " not found.";
 			}
 		}
 
@@ -234,7 +233,7 @@ namespace Com.HP.App.HPToolkit
 				stringElem = ret.GetString(element, m_browserLocale);
 				ret.ReleaseAllResources();
 				if (stringElem == null)
-					return new StringBuilder("").ToString();
+					return "";
 				else
 					return stringElem;
 			}

@@ -23,7 +23,7 @@ namespace Com.HP.App.HPToolkit
 			{
 				try {
 					Com.HP.App.HPTools.HPDebug.DebugOutput.WriteLine(msg, Com.HP.App.HPTools.HPDebug.DebugOutput.VMIN);
-				}catch ( Exception ex )		{	}
+				}catch ( Exception )		{	}
 			}
 		/// <summary>
 		/// Standard constructor for a formatted terminal exception
@@ -49,7 +49,7 @@ namespace Com.HP.App.HPToolkit
 					msg,
 					e.Message
 					);
-			}catch ( Exception ex )		{	}
+			}catch ( Exception )		{	}
 			}
 		/// <summary>
 		/// Standard constructor for an Exception wrapper with formatted exception text
@@ -67,7 +67,7 @@ namespace Com.HP.App.HPToolkit
 			{
 			try
 				{ return string.Format(msg,formatParams ); }
-			catch ( Exception ex )
+			catch ( Exception )
 				{ return msg; }
 			}
 		/// <summary>

@@ -291,12 +291,10 @@ namespace Com.HP.App.HPToolkit
             _isDeviceIPv6 = false;
             _isDeviceDiscovered = false;
 
-            String tmpMac = macAddress;
-
             try
             {
                 // resolve the network address of the device
-                SDIERR err = SDI_discoverMAC(tmpMac, null, IntPtr.Zero, IntPtr.Zero);
+                SDIERR err = SDI_discoverMAC(macAddress, null, IntPtr.Zero, IntPtr.Zero);
                 if (err == 0)
                 {
                     int numDevices;

@@ -35,12 +35,12 @@ namespace Com.HP.App.HPToolkit
         public StringFactory(string propertiesFilename, string locales) {
             CultureInfo preferred = RetrievePreferredCulture(locales);
             if (propertiesFilename == null) {
-                propertiesFilename = new System.Text.StringBuilder("GlobalStrings").ToString();
+                propertiesFilename = "GlobalStrings";
             }
             if (preferred == null) {
                 preferred = new CultureInfo("en-US");
             }
-            m_PropertiesFilename = new System.Text.StringBuilder(propertiesFilename).ToString();
+            m_PropertiesFilename = propertiesFilename;
             try {
                 if (preferred.Name.StartsWith("sr")) {
                     m_browserLocale = preferred;
@@ -117,8 +117,7 @@ namespace Com.HP.App.HPToolkit
         public virtual string StringFactoryDeviceModel {
             set {
                 if (value != null) {
-                    string resourceLocation = value.Replace(' ', '_');
-                    m_DeviceResName = resourceLocation;
+                    m_DeviceResName = value.Replace(' ', '_');
                 }
             }
         }
@@ -196,13 +195,13 @@ namespace Com.HP.App.HPToolkit
                         m_browserLocale);
                 }
                 if (str == null) {
-                    return new System.Text.StringBuilder("Key " + element + " not found.").ToString();
+                    return "Key " + element + " not found.";
                 } else {
                     return str;
                 }
             } catch (Exception e) {
                 DebugOutput.WriteLine(e.Message, DebugOutput.VMMED);
-                return new System.Text.StringBuilder("Key " + element + " not found.").ToString();
+                return "Key " + element + " not found.";
             }
         }
 
@@ -211,8 +210,7 @@ namespace Com.HP.App.HPToolkit
             try {
                 try {
                     str = m_DeviceRes.GetString(element, m_browserLocale);
-                } catch (Exception inner) {
-                    String test = inner.Message;
+                } catch (Exception) {
                 }
 
                 if (str == null) {
@@ -238,19 +236,16 @@ namespace Com.HP.App.HPToolkit
             String str = null;
             String strModel;
             String refModel;
-            String resourceLoc;
             String resourceLocation;
 
             try {
                 strModel = null;
                 refModel = null;
-                resourceLoc = null;
                 resourceLocation = null;
 
                 for (int i = 1; i < m_DeviceInheritanceList.Count; i++) {
                     strModel = (String)(m_DeviceInheritanceList[i]);
-                    resourceLoc = strModel.Replace(' ', '_');
-                    refModel = resourceLoc;
+                    refModel = strModel.Replace(' ', '_');
                     resourceLocation = ((String)Preferences.GetValue("ProductsDirectory")) + Path.DirectorySeparatorChar + strModel + Path.DirectorySeparatorChar + "resources" + Path.DirectorySeparatorChar + "strings" + Path.DirectorySeparatorChar;
                     try {
                         rm = ResourceManager.CreateFileBasedResourceManager(refModel, resourceLocation, null);
@@ -263,8 +258,7 @@ namespace Com.HP.App.HPToolkit
                                 return str;
                             }
                         }
-                    } catch (Exception inner) {
-                        String test = inner.Message;
+                    } catch (Exception) {
                     }
                 }
 

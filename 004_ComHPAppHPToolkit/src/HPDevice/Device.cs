@@ -169,7 +169,6 @@ namespace Com.HP.App.HPToolkit.HPDevice {
         protected void LoadValues(ValueType[] values) {
             if (values != null) {
                 for (int i = 0; i < values.Length; i++) {
-                    object tmp = values[i].dataType;
                     object typedValue = ParseValueType(values[i]);
                     BaseSet(values[i].name, typedValue);
                 }
@@ -242,13 +241,13 @@ namespace Com.HP.App.HPToolkit.HPDevice {
 		}
 
 		protected object GetSubstitutedValue(string key) {
-			int start = ((string)key).IndexOf(SubstitutionMarker);
+			int start = key.IndexOf(SubstitutionMarker);
 			
 			while(start != -1) {
 				
-				StringBuilder newObj = new StringBuilder((string)key);
+				StringBuilder newObj = new StringBuilder(key);
 			
-				string subString = ((string)key).Substring(start);
+				string subString = key.Substring(start);
 				
 				int offset = subString.IndexOf(SubstitutionMarker, 
 					SubstitutionMarker.Length);
@@ -261,10 +260,10 @@ namespace Com.HP.App.HPToolkit.HPDevice {
 				} else {
 					throw new DevKitBaseException(
                         "Key not found in Substitution Table for Device: " +
-                        (string)key);
+                        key);
 				}
 				key = newObj.ToString();
-				start = ((string)key).IndexOf(SubstitutionMarker);
+				start = key.IndexOf(SubstitutionMarker);
 			}
 			
 			return key;
@@ -273,8 +272,8 @@ namespace Com.HP.App.HPToolkit.HPDevice {
 		protected object ConvertToContainerElement(string val) {
 		
 			object retVal = val;
-			if (((string)val).StartsWith("$$") && ((string)val).EndsWith("$$")) {
-				retVal = ((string)val).Replace("$$", "");
+			if (val.StartsWith("$$") && val.EndsWith("$$")) {
+				retVal = val.Replace("$$", "");
 				retVal = this.BaseGet((string)retVal);
 			}
 			

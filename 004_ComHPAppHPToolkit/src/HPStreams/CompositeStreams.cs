@@ -198,10 +198,9 @@ namespace Com.HP.App.HPToolkit.HPStreams
         /// <returns>The number of bytes read</returns>
         public override int Read(byte[] buffer, int offset, int count)
         {
-            byte[] buffer2 = buffer;            
             // Count is widened through uint to the ulong that the bulk call takes. For example, a
             // count of 100 becomes 100UL.
-            ulong count2 = (((ulong)(((uint)(count)))));
+            ulong count2 = (ulong)(uint)count;
             // The bulk read fills this scratch array from index 0. Its contents are then copied
             // into buffer starting at offset.
             byte[] tempBuffer = new byte[count2];
@@ -225,7 +224,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                 // offset, so buffer must hold at least offset + count elements. For example,
                 // offset 10 and count 4 write buffer[10] through buffer[13].
                 for (int i = 0; i < tempBuffer.Length; i++)
-                    buffer2[i + offset] = tempBuffer[i];
+                    buffer[i + offset] = tempBuffer[i];
                 
                 return ((int)count2);
             }
@@ -243,20 +242,18 @@ namespace Com.HP.App.HPToolkit.HPStreams
         /// <param name="count">The number of bytes to write</param>
         public override void Write(byte[] buffer, int offset, int count)
         {
-            int bytesWritten = count;            
-            byte[] buffer2 = buffer;
-            byte[] tempBuffer = new byte[bytesWritten];
+            byte[] tempBuffer = new byte[count];
 
             // The count bytes starting at offset are copied out before the open check, so buffer
             // must hold offset + count elements. For example, offset 2 and count 3 send buffer[2],
             // buffer[3] and buffer[4].
             for (int i = 0; i < tempBuffer.Length; i++)
-                tempBuffer[i] = buffer2[i + offset];
+                tempBuffer[i] = buffer[i + offset];
 
             // If the channel is not open, the copied data is dropped without an error.
             if (m_didChannelOpen == true)
             {
-                ulong bytesToWrite = ((ulong)(bytesWritten));
+                ulong bytesToWrite = (ulong)count;
                 // WriteBulk receives the full count through a ref argument. Only its boolean
                 // result is examined afterwards.
                 bool res = USBCompStreamsInterface.WriteBulk(tempBuffer, ref bytesToWrite);                

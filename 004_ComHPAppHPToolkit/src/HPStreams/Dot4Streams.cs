@@ -112,8 +112,6 @@ namespace Com.HP.App.HPToolkit.HPStreams
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            byte[] buff = buffer;
-
             ulong cnt = (ulong)count;
 
             // Create a temporary buffer to read the exact amount of bytes needed.
@@ -129,7 +127,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 				// Now move the amount of bytes that were read to the buffer for the caller
 	            for( int i =0; i < tmpBuffer.Length; i++ )
 		        {
-			        buff[ i+offset ] = tmpBuffer[i];
+			        buffer[ i+offset ] = tmpBuffer[i];
 				}
 
 	            return (int)cnt;
@@ -141,21 +139,18 @@ namespace Com.HP.App.HPToolkit.HPStreams
         /// <exception cref="ConnectionException">Trouble writing to stream.</exception>
         public override void Write(byte[] buffer, int offset, int count)
         {
-            int cntr = count;
-
-            byte[] m_streamData = buffer;
-            byte[] buffData = new byte[cntr];
+            byte[] buffData = new byte[count];
 
     		// create a temporary buffer that contains only what you will send
     	    for( int i = 0; i < buffData.Length; i++ )
 	        {
-		        buffData[ i ] = m_streamData[ i+offset ];
+		        buffData[ i ] = buffer[ i+offset ];
 		    }
 
 			// only write if the channel is open
 			if (m_didChannelOpen)
 			{
-	            ulong transfCount = (ulong)cntr;
+	            ulong transfCount = (ulong)count;
 	
 		        if (!Dot4StreamsInterface.Write(buffData, ref transfCount))
 			    {

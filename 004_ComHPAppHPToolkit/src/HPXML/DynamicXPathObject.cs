@@ -177,13 +177,12 @@ namespace Com.HP.App.HPToolkit.HPXML
         /// <param name="xpathQueryFile">FilePath of the XPath Query mappings file.</param>
         private void ReadXPathQueries(string xpathQueryFile)
         {
-            string fileName = xpathQueryFile;
             xpathExpressions.Clear();
             StreamReader mapReader = null;
 
             try
             {
-                mapReader = new StreamReader(fileName);
+                mapReader = new StreamReader(xpathQueryFile);
 
                 string s;
                 while((s = mapReader.ReadLine()) != null)

@@ -108,9 +108,8 @@ namespace Com.HP.App.HPToolkit.HPXML
 		protected string LookupLocationFromType(string type)
 		{
 
-			ArrayList Dev = m_inheritanceList;
-			if(Dev != null && Dev.Count!=0) {
-				foreach(string productLine in Dev)
+			if(m_inheritanceList != null && m_inheritanceList.Count!=0) {
+				foreach(string productLine in m_inheritanceList)
 				{
 					string directoryPath = (string)HPTools.Preferences.GetValue("ProductsDirectory") + System.IO.Path.DirectorySeparatorChar + productLine + System.IO.Path.DirectorySeparatorChar + "TypeToLocation.txt";
 					if(File.Exists(directoryPath)) {
@@ -128,11 +127,10 @@ namespace Com.HP.App.HPToolkit.HPXML
 
 		protected string GetXmlUrl(string xmlURLFile, string type)
 		{
-			string filePath = xmlURLFile;
 			StreamReader reader=null;
 			try
 			{
-				reader = new StreamReader(filePath);
+				reader = new StreamReader(xmlURLFile);
 				string line;
 
 				while ((line = reader.ReadLine()) != null)

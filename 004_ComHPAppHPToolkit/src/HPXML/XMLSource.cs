@@ -204,7 +204,7 @@ namespace Com.HP.App.HPToolkit.HPXML
         {
             try
             {
-                StreamReader reader = new StreamReader((Stream)dataStream);
+                StreamReader reader = new StreamReader(dataStream);
                 m_dataContent = UTF8Encoding.UTF8.GetBytes(reader.ReadToEnd());
                 dataStream.Close();
             }

@@ -425,7 +425,7 @@ namespace Com.HP.App.Preload
                                 true);
 
                     if (FileCopiedHandlers != null)
-                        FileCopiedHandlers(this, new FileCopiedEventArgs(file.Name, installedName.ToString().ToString()));
+                        FileCopiedHandlers(this, new FileCopiedEventArgs(file.Name, installedName.ToString()));
 
                     // Setting the attributes to Normal clears read-only flags copied from the
                     // source. Otherwise a later overwriting copy, or the recursive delete of the
