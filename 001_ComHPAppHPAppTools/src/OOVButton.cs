@@ -23,30 +23,30 @@ namespace Com.HP.App.HPAppTools
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {            
             // Each read of the image list gives a new copy, so only the one painted is taken.
-            Image _img;
+            Image img;
             //if disabled
             if (!this.Enabled)
             {
-                _img = imageList.Images[1];
+                img = imageList.Images[1];
             }
             else if (this.Focused && _mouseHover == false)
             {
-                _img = imageList.Images[2];
+                img = imageList.Images[2];
             }
             else if (_mouseHover == true)
             {
-                _img = imageList.Images[3];
+                img = imageList.Images[3];
             }
             else
             {
-                _img = imageList.Images[0];
+                img = imageList.Images[0];
             }
 
-            int Width = this.ClientRectangle.Width;
-            int Height = this.ClientRectangle.Height;
+            int width = this.ClientRectangle.Width;
+            int height = this.ClientRectangle.Height;
 
-            e.Graphics.DrawImage(_img,0,0,Width,Height);
-            _img.Dispose();
+            e.Graphics.DrawImage(img,0,0,width,height);
+            img.Dispose();
             StringFormat stringformat=new StringFormat();
             stringformat.Trimming=StringTrimming.EllipsisCharacter;
             stringformat.FormatFlags =StringFormatFlags.NoWrap | StringFormatFlags.LineLimit;
@@ -54,33 +54,33 @@ namespace Com.HP.App.HPAppTools
 
             string strText = this.Text;
             Font objFont = this.Font;
-            SolidBrush Brush;
+            SolidBrush brush;
             
             //if disabled
             if (!this.Enabled)
             {
-                Brush = new SolidBrush(Color.FromArgb(235, 235, 235));
+                brush = new SolidBrush(Color.FromArgb(235, 235, 235));
             }
             else
             {
-                Brush = new SolidBrush(this.ForeColor);
+                brush = new SolidBrush(this.ForeColor);
             }
 
             //measure size of text in button
-            SizeF textSize = e.Graphics.MeasureString(strText, objFont, Width ,stringformat);
+            SizeF textSize = e.Graphics.MeasureString(strText, objFont, width ,stringformat);
             //this will give you the center of the text on the x-axis
             float textXCenter = textSize.Width / 2;
             //a little boring math here... this will give you the center of the button
-            int buttonXCenter = Width / 2;
+            int buttonXCenter = width / 2;
             //this simply subtracts the textCenter from buttonCenter to move the text over that value centering text horizontally
             float textXCoord = buttonXCenter - textXCenter;
             //this will give you the center of the text on the y-axis, this works just like the x-axis
             float textYCenter = textSize.Height / 2;
-            int buttonYCenter = Height / 2;
+            int buttonYCenter = height / 2;
             float textYCoord = buttonYCenter - textYCenter;
 
-            e.Graphics.DrawString(strText, objFont, Brush, textXCoord, textYCoord, stringformat);
-            Brush.Dispose();
+            e.Graphics.DrawString(strText, objFont, brush, textXCoord, textYCoord, stringformat);
+            brush.Dispose();
             stringformat.Dispose();
         }
         

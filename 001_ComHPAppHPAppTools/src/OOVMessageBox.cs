@@ -157,17 +157,17 @@ namespace Com.HP.App.HPAppTools
 
         #region Private methods
 
-        private Image GetImage(string ImageName)
+        private Image GetImage(string imageName)
         {
-            Image m_image;
-            Stream myStream = base.GetType().Assembly.GetManifestResourceStream(ImageName);
+            Image image;
+            Stream myStream = base.GetType().Assembly.GetManifestResourceStream(imageName);
             byte[] imageBytes = new byte[myStream.Length];
             myStream.Read(imageBytes, 0, Convert.ToInt32(myStream.Length));
             myStream.Close();
             ImageConverter imgConvert = new ImageConverter();
             imgConvert.CanConvertFrom(imageBytes.GetType());
-            m_image = (Image)imgConvert.ConvertFrom(imageBytes);
-            return m_image;
+            image = (Image)imgConvert.ConvertFrom(imageBytes);
+            return image;
         }
         #endregion
 

@@ -56,9 +56,9 @@ namespace Com.HP.App.HPToolkit
 					new RegionInfo(prefLocale.LCID).TwoLetterISORegionName
 					);
 			}
-			catch(Exception efk) {
+			catch(Exception e) {
 				m_browserLocale = new CultureInfo("en-US");
-				DebugOutput.WriteLine("Error: " + efk.Message, DebugOutput.VMIN);
+				DebugOutput.WriteLine("Error: " + e.Message, DebugOutput.VMIN);
 			}
 
 			// Set the CurrentUICulture so that the correct .resources file can be loaded.  If this is not set,
@@ -137,16 +137,16 @@ namespace Com.HP.App.HPToolkit
 			// The loop stops at the first entry that gives a culture; an entry that
 			// CultureInfo.CreateSpecificCulture rejects, such as "*", is skipped, and when none is
 			// left the result is null.
-			string[] ret = locales.Split(','); 
+			string[] localeList = locales.Split(','); 
 			CultureInfo pref = null;
-			int l = 0;
-			while(pref == null && l < ret.Length) {
+			int i = 0;
+			while(pref == null && i < localeList.Length) {
 				try {
-					pref = RetrieveCulture(ret[l]);
+					pref = RetrieveCulture(localeList[i]);
 				}
 				catch(CultureNotFoundException) {
 				}
-				l++;
+				i++;
 			}
 			return pref;
 		}
@@ -160,11 +160,11 @@ namespace Com.HP.App.HPToolkit
 		protected CultureInfo RetrieveCulture(string locale) {
 			// Split off the quality factor (qs) from locale. 
 			// format is "locale;qs"
-			string[] l = locale.Split(';');								
+			string[] localeParts = locale.Split(';');								
 
 			// Example: "fr-CA;q=0.8" gives fr-CA; the quality factor is discarded, so ordering
 			// comes only from position in the list.
-			string language = l[0]; 
+			string language = localeParts[0]; 
 			// Every parsed entry overwrites TextDirection, so the last entry examined sets it.
 			SetTextDirectionBasedOnLanguage(language);
 
@@ -221,7 +221,7 @@ namespace Com.HP.App.HPToolkit
 		}
 
 		public virtual string searchDeviceProperties(string element) {
-			ResourceManager ret = null;			
+			ResourceManager deviceResources = null;			
 			string stringElem = null;
 			try {
 				// Re-applies the chosen culture to whatever thread is calling, which need not be
@@ -229,9 +229,9 @@ namespace Com.HP.App.HPToolkit
 				Thread.CurrentThread.CurrentUICulture = m_browserLocale;
 				// A new ResourceManager is built on every call, so nothing is cached between
 				// lookups.
-				ret = ResourceManager.CreateFileBasedResourceManager(m_DeviceResName, m_DeviceLocation, null);
-				stringElem = ret.GetString(element, m_browserLocale);
-				ret.ReleaseAllResources();
+				deviceResources = ResourceManager.CreateFileBasedResourceManager(m_DeviceResName, m_DeviceLocation, null);
+				stringElem = deviceResources.GetString(element, m_browserLocale);
+				deviceResources.ReleaseAllResources();
 				if (stringElem == null)
 					return "";
 				else

@@ -308,8 +308,8 @@ namespace Com.HP.App.HPToolkit
 				{
 					//sanity checks
 					HttpRequest httpReq = new HttpRequest(request);
-					HttpProxy _ewsProxy = new HttpProxy();
-					ProxyReturnValue pReturn = _ewsProxy.ProcessRequest(_connection, httpReq.Request, timeout);
+					HttpProxy ewsProxy = new HttpProxy();
+					ProxyReturnValue pReturn = ewsProxy.ProcessRequest(_connection, httpReq.Request, timeout);
 					error = pReturn.GetErrorCode()+"";
 					
 					//check response

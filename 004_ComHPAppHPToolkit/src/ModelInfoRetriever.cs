@@ -73,9 +73,9 @@ namespace Com.HP.App.HPToolkit
 					else
 						DebugOutput.WriteLine("Could not retrieve model name from device.", (int)LoggingLevel.ERROR);
 				}
-				catch(Exception fke)
+				catch(Exception e)
 				{
-					DebugOutput.WriteLine("Could not retrieve model name from device: {0}", (int)LoggingLevel.ERROR, fke.Message);
+					DebugOutput.WriteLine("Could not retrieve model name from device: {0}", (int)LoggingLevel.ERROR, e.Message);
 				}
 			}
 			return null;
@@ -108,9 +108,9 @@ namespace Com.HP.App.HPToolkit
 							DebugOutput.WriteLine("Could not retrieve serial number from device.", (int)LoggingLevel.ERROR);
 					}
 				}
-				catch(Exception fke)
+				catch(Exception e)
 				{
-					DebugOutput.WriteLine("Could not retrieve serial number from device: {0}", (int)LoggingLevel.ERROR, fke.Message);
+					DebugOutput.WriteLine("Could not retrieve serial number from device: {0}", (int)LoggingLevel.ERROR, e.Message);
 				}
 			}
 			return null;
@@ -141,9 +141,9 @@ namespace Com.HP.App.HPToolkit
 							DebugOutput.WriteLine("Could not retrieve FW Date code from device.", (int)LoggingLevel.ERROR);
 					}
 				}
-				catch(Exception fke)
+				catch(Exception e)
 				{
-					DebugOutput.WriteLine("Could not retrieve FW Date code from device: {0}", (int)LoggingLevel.ERROR, fke.Message);
+					DebugOutput.WriteLine("Could not retrieve FW Date code from device: {0}", (int)LoggingLevel.ERROR, e.Message);
 				}
 			}
 			return null;
@@ -243,13 +243,13 @@ namespace Com.HP.App.HPToolkit
 			{
 				if (_macAddress == null)
 				{
-					PersistedString mdmStore = (PersistedString)PersistenceManager.GetObject(
+					PersistedString macStore = (PersistedString)PersistenceManager.GetObject(
 						_device.PortName,
 						"MACAddress"
 						);
 
-					if(mdmStore != null)
-						_macAddress = mdmStore.StringValue;
+					if(macStore != null)
+						_macAddress = macStore.StringValue;
 				}
 				return _macAddress;
 			}
@@ -260,11 +260,11 @@ namespace Com.HP.App.HPToolkit
 
 				// Every set writes the store under the port name, so the value is also seen by
 				// later instances for the same port.
-				PersistedString mdmStore = new PersistedString(value);
+				PersistedString macStore = new PersistedString(value);
 				PersistenceManager.SetObject(
 					_device.PortName,
 					"MACAddress",
-					mdmStore
+					macStore
 					);
 			}
 		}

@@ -73,8 +73,8 @@ namespace Com.HP.App.HPToolkit
 					else 
 					{
 						FieldInfo[] internalFieldInfos = fieldType.GetFields();
-						Object obj2 = obj.GetType().InvokeMember(fieldName, BindingFlags.GetField, null, obj, null);
-						ReflectOverObject(obj2, internalFieldInfos);							
+						Object fieldValue = obj.GetType().InvokeMember(fieldName, BindingFlags.GetField, null, obj, null);
+						ReflectOverObject(fieldValue, internalFieldInfos);							
 					}
 				}
 			}
@@ -96,12 +96,12 @@ namespace Com.HP.App.HPToolkit
 		private bool IsFieldPresent(FieldInfo fieldInfo, object entryObject)
 		{
 			FieldInfo[] entryFields = entryObject.GetType().GetFields();
-			foreach(FieldInfo fields in entryFields)
+			foreach(FieldInfo field in entryFields)
 			{
-				String fieldName = fields.Name;
+				String fieldName = field.Name;
 				if (fieldName.Equals(fieldInfo.Name + "Specified"))
 				{
-					bool isPresent = (bool)fields.GetValue(entryObject);
+					bool isPresent = (bool)field.GetValue(entryObject);
 					if (isPresent)
 					{
 						return true;

@@ -12,7 +12,7 @@ namespace Com.HP.App.HPToolkit
 	{
 		private string m_fileName;
 		private string m_streamConnection;
-		private Stream m_bisIn;
+		private Stream m_fileStream;
 		private string m_connectionType;
 		private Dot4ConnectionStreams m_dot4;
 		private IPConnectionStreams m_eio;
@@ -28,7 +28,7 @@ namespace Com.HP.App.HPToolkit
 			bool success = true;
 			try
 			{
-				m_bisIn = new FileStream(m_fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+				m_fileStream = new FileStream(m_fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
 			}
 			catch (FileNotFoundException e)
 			{
@@ -75,13 +75,13 @@ namespace Com.HP.App.HPToolkit
 				// start the printing thread
 				if (m_eio != null || m_dot4 != null)
 				{
-					Thread t1 = new Thread(new ThreadStart(this.StartThread));
-					t1.Start();
+					Thread printThread = new Thread(new ThreadStart(this.StartThread));
+					printThread.Start();
 				}
 			}
-			else if (m_bisIn != null)
+			else if (m_fileStream != null)
 			{
-				m_bisIn.Close();
+				m_fileStream.Close();
 			}
 			return null;
 		}
@@ -96,7 +96,7 @@ namespace Com.HP.App.HPToolkit
 			{
 				byte[] buffer = new byte[connection.BufferSize];
 				int count;
-				while ((count = m_bisIn.Read(buffer, 0, buffer.Length)) > 0)
+				while ((count = m_fileStream.Read(buffer, 0, buffer.Length)) > 0)
 				{
 					connection.Streams.Write(buffer, 0, count);
 				}
@@ -108,7 +108,7 @@ namespace Com.HP.App.HPToolkit
 			finally
 			{
 				connection.CloseConnection();
-				m_bisIn.Close();
+				m_fileStream.Close();
 			}
 		}
 	} // end of class PrintStream

@@ -66,9 +66,9 @@ namespace Com.HP.App.HPToolkit
 						start += 3;
 					}
 				}
-				catch (System.Exception format)
+				catch (System.Exception e)
 				{
-					Console.WriteLine("Bad hex: " + format.Message);
+					Console.WriteLine("Bad hex: " + e.Message);
 				}
                 retVal.Append(System.Text.Encoding.GetEncoding(encoding).GetChars(bytesArray, 0, bytes));
 

@@ -29,8 +29,8 @@ namespace Com.HP.App.HPToolkit.HPDevice
 			//Query device to get model information
 			_modelRetriever = new ModelInfoRetriever(this);
 
-			DiscoverDevice dd = new DiscoverDevice(this, m_connectionType, devAddress, ipv6Addresses, macAddress);
-			bool discovered = dd.Discover();
+			DiscoverDevice discoverDevice = new DiscoverDevice(this, m_connectionType, devAddress, ipv6Addresses, macAddress);
+			bool discovered = discoverDevice.Discover();
 			if (discovered)
 			{
 				this._modelRetriever.MacAddress = macAddress;
@@ -122,9 +122,9 @@ namespace Com.HP.App.HPToolkit.HPDevice
 
 		private string GetDeviceID(DynamicData dynData)
 		{
-			string wrongType;
-			ProductInformation pinfo = (ProductInformation) dynData.GetDynamicObject("ProductInformation", -1, out wrongType);
-			if (wrongType == null && pinfo != null)
+			string error;
+			ProductInformation pinfo = (ProductInformation) dynData.GetDynamicObject("ProductInformation", -1, out error);
+			if (error == null && pinfo != null)
 			{
 				StringBuilder did = new StringBuilder(pinfo.HardwareAddress, pinfo.HardwareAddress.Length);
 				did.Replace(':', '_');
@@ -193,8 +193,8 @@ namespace Com.HP.App.HPToolkit.HPDevice
 		{
 			set
 			{
-				ConnectionStreams CS = (ConnectionStreams)this["HTTPStreams"];
-				CS.SetAddress = value;
+				ConnectionStreams connection = (ConnectionStreams)this["HTTPStreams"];
+				connection.SetAddress = value;
 				BaseSet(DeviceAddress, value);
 			}
 		}
@@ -269,9 +269,9 @@ namespace Com.HP.App.HPToolkit.HPDevice
 					{
 						device.CleanUp();
 					}
-					catch (Exception rm)
+					catch (Exception e)
 					{
-						DebugOutput.WriteLine("Exception occurred while removing device {0}: {1}", DebugOutput.VMIN, PortName, rm.Message);
+						DebugOutput.WriteLine("Exception occurred while removing device {0}: {1}", DebugOutput.VMIN, PortName, e.Message);
 					}
 				}
 			}

@@ -64,28 +64,28 @@ namespace Com.HP.App.HPToolkit.HPProxy
             {
                 EndProcessing();
 
-                byte[] thrownAwayContent = null;
+                byte[] retryContent = null;
 
                 try
                 {
                     DebugOutput.WriteLine("-----> HttpProxy.ProcessRequest(): (" + _address + ") ProxyException caught, re-trying: " + pe.GetProxyErrorCode(), DebugOutput.VMIN);
-                    thrownAwayContent = HandleHttpRequest(connection, theRequest);
-                    SetReturnValue(thrownAwayContent, ErrorCodesFromProxy.errOK);
+                    retryContent = HandleHttpRequest(connection, theRequest);
+                    SetReturnValue(retryContent, ErrorCodesFromProxy.errOK);
                 }
                 catch (ProxyException pExc)
                 {
 					DebugOutput.WriteLine("-----> HttpProxy.ProcessRequest(): (" + _address + ") ProxyException caught again after re-try, bailing: " + pExc.GetProxyErrorCode(), DebugOutput.VMIN);
-					SetReturnValue(thrownAwayContent, pExc.GetProxyErrorCode());
+					SetReturnValue(retryContent, pExc.GetProxyErrorCode());
                 }
                 catch (HttpException he)
                 {
                     DebugOutput.WriteLine("-----> HttpProxy.ProcessRequest(): (" + _address + ") Http Exception caught: " + he.GetProxyErrorCode(), DebugOutput.VMIN);
-					SetReturnValue(thrownAwayContent, he.GetProxyErrorCode());
+					SetReturnValue(retryContent, he.GetProxyErrorCode());
                 }
                 catch (Exception e)
                 {
                     DebugOutput.WriteLine("-----> HttpProxy.ProcessRequest(): (" + _address + ") General Exception caught: " + e.Message, DebugOutput.VMIN);
-					SetReturnValue(thrownAwayContent, ErrorCodesFromProxy.errConnection);
+					SetReturnValue(retryContent, ErrorCodesFromProxy.errConnection);
                 }
             }
             catch (HttpException he)

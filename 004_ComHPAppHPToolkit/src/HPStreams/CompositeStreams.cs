@@ -200,20 +200,20 @@ namespace Com.HP.App.HPToolkit.HPStreams
         {
             // Count is widened through uint to the ulong that the bulk call takes. For example, a
             // count of 100 becomes 100UL.
-            ulong count2 = (ulong)(uint)count;
+            ulong bytesRead = (ulong)(uint)count;
             // The bulk read fills this scratch array from index 0. Its contents are then copied
             // into buffer starting at offset.
-            byte[] tempBuffer = new byte[count2];
+            byte[] tempBuffer = new byte[bytesRead];
 
             if (m_didChannelOpen == true)
             {
                 // A zero-byte request returns at once without touching the device.
-                if (count2 == 0)
+                if (bytesRead == 0)
                     return 0;
 
-                // On success, count2 holds the count left by ReadBulk, and that value is what the
+                // On success, bytesRead holds the count left by ReadBulk, and that value is what the
                 // method returns.
-                bool result = USBCompStreamsInterface.ReadBulk(tempBuffer, ref count2);
+                bool result = USBCompStreamsInterface.ReadBulk(tempBuffer, ref bytesRead);
                 
                 if (!result)
                 {
@@ -226,7 +226,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                 for (int i = 0; i < tempBuffer.Length; i++)
                     buffer[i + offset] = tempBuffer[i];
                 
-                return ((int)count2);
+                return ((int)bytesRead);
             }
             
             // A channel that is not open reads as 0 bytes, not -1.

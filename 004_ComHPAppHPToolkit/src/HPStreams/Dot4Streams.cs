@@ -81,14 +81,14 @@ namespace Com.HP.App.HPToolkit.HPStreams
 
             if (m_didChannelOpen)
             {
-                byte[] buffCnt = new byte[ 1 ];
+                byte[] oneByte = new byte[ 1 ];
 
                 // Call the other read function with a buff 
-                returnCnt = this.Read( buffCnt, 0, 1 );
+                returnCnt = this.Read( oneByte, 0, 1 );
 
                 if (returnCnt != -1)
                 {
-                    returnCnt = buffCnt[ 0 ];
+                    returnCnt = oneByte[ 0 ];
                 }
             }
             return returnCnt;
@@ -166,7 +166,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 
     #endregion
         
-    #region XXX
+    #region Seeking
 
         public override long Seek(long offset, SeekOrigin origin)
         {

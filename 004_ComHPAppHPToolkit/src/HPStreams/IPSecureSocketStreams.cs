@@ -141,14 +141,14 @@ namespace Com.HP.App.HPToolkit.HPStreams
         {
             int returnCnt = -1;
 
-            byte[] buffCnt = new byte[ 1 ];
+            byte[] oneByte = new byte[ 1 ];
 
             // Call the other read function with a buff 
-            returnCnt = this.Read( buffCnt );
+            returnCnt = this.Read( oneByte );
 
             if (returnCnt > 0)
             {
-                returnCnt = buffCnt[ 0 ];
+                returnCnt = oneByte[ 0 ];
             }
             else
             {
@@ -215,7 +215,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 
     #endregion
         
-    #region XXX
+    #region Seeking
 
         public override long Seek(long offset, SeekOrigin origin)
         {
