@@ -331,7 +331,7 @@ namespace Com.HP.App.HPToolkit
                             uint buffSize = bufferLen;
                             StringBuilder resultIPv6 = new StringBuilder((int)bufferLen);
                             err = SDI_getIPv6Addresses(0, resultIPv6, buffSize, out numIPv6Addrs, out bufferLen);
-                            if( (int)err == 0 && bufferLen > 0)
+                            if( err == 0 && bufferLen > 0)
                             {
                                 _ipv6Addresses = resultIPv6.ToString().Split(' ');
 

@@ -148,18 +148,18 @@ namespace Com.HP.App.HPToolkit.HPXML
             HttpRequest req = new HttpRequest(location);
             HttpProxy proxy = new HttpProxy();
             ProxyReturnValue retValue = proxy.ProcessRequest(connection, req.Request, timeout);
-            byte[] retValStr = null;
+            byte[] content = null;
 
             // Look at errors -- everything returned in the content field
             if (retValue.GetErrorCode() == ErrorCodesFromProxy.errOK)
             {
-                retValStr = retValue.GetContent();
+                content = retValue.GetContent();
             }
             else
             {
                 m_lastError = retValue.GetErrorCode().ToString();
             }
-            return retValStr;
+            return content;
         }
 
         /// <summary>
